@@ -69,7 +69,7 @@ namespace ramtest_gui
         {
             // UserPaint leaves all drawing to OnPaint, and double buffering avoids flicker on the
             // repaints caused by hover and click.
-            this.SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer, true);
+            this.SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.SupportsTransparentBackColor, true);
             this.BackColor = Color.Transparent;
             this.MouseEnter += (s, e) => Invalidate();
             this.MouseLeave += (s, e) => Invalidate();
