@@ -23,6 +23,7 @@ namespace ramtest_gui.Tests
     internal static class Ui
     {
         private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        private static readonly List<System.Windows.Forms.Timer> modalTimers = new List<System.Windows.Forms.Timer>();
 
         static Ui()
         {
@@ -60,6 +61,7 @@ namespace ramtest_gui.Tests
                     }
                     finally
                     {
+                        CancelModals();
                         foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                         {
                             form.Dispose();
@@ -70,6 +72,15 @@ namespace ramtest_gui.Tests
                 done.Wait();
             }
             failure?.Throw();
+        }
+
+        /// <summary>
+        /// Stops answering modal windows: the handlers still waiting are dropped.
+        /// </summary>
+        public static void CancelModals()
+        {
+            modalTimers.ForEach(timer => timer.Dispose());
+            modalTimers.Clear();
         }
 
         /// <summary>
@@ -101,20 +112,26 @@ namespace ramtest_gui.Tests
         /// Answers the next modal window that opens after this call: the handler gets it and
         /// closes it (or clicks in it). The returned list collects the texts of the windows seen.
         /// </summary>
-        public static List<string> OnModal(Action<Form> handler, int count = 1)
+        public static List<string> OnModal(Action<Form> handler, int count = 1, List<string> seen = null)
         {
-            List<string> seen = new List<string>();
-            HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+            seen = seen ?? new List<string>();
+            // Mono keeps a hidden file dialog window for reuse, so only the windows visible now
+            // count as known.
+            HashSet<Form> known = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            modalTimers.Add(timer);
             timer.Tick += (sender, e) =>
             {
                 Form modal = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !known.Contains(f) && f.Visible && f.Modal);
                 if (modal == null)
                     return;
                 known.Add(modal);
-                seen.Add(string.Join(" ", AllControls(modal).Select(c => c.Text).Prepend(modal.Text)));
+                // A message box draws its text itself, so its string fields are read too.
+                IEnumerable<string> fields = modal.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(modal));
+                seen.Add(string.Join(" ", AllControls(modal).Select(c => c.Text).Concat(fields).Prepend(modal.Text)));
                 handler(modal);
-                if (seen.Count >= count)
+                if (--count == 0)
                     timer.Dispose();
             };
             timer.Start();
