@@ -169,16 +169,30 @@ namespace ramtest_gui.Tests
 
         /// <summary>
         /// Builds and shows the main window as Program.Main does; its Load runs RetrieveSystemInfo.
-        /// Uploads go to a closed port on this machine unless the test set an address.
         /// </summary>
         public static Form1 ShowMainWindow()
         {
-            if (Environment.GetEnvironmentVariable("RAMTEST_UPLOAD_URL") == null)
-                Environment.SetEnvironmentVariable("RAMTEST_UPLOAD_URL", "http://127.0.0.1:9/");
-            Form1 form = new Form1();
+            Form1 form = NewMainWindow();
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        /// <summary>
+        /// Builds the main window without showing it; uploads go to the listener on this machine.
+        /// </summary>
+        public static Form1 NewMainWindow()
+        {
+            Environment.SetEnvironmentVariable("RAMTEST_UPLOAD_URL", UploadListener.Url);
+            return new Form1();
+        }
+
+        /// <summary>
+        /// Runs RetrieveSystemInfo as the window's Load does, and waits for it.
+        /// </summary>
+        public static void RetrieveSystemInfo(Form1 form)
+        {
+            Await((Task)Call(form, "RetrieveSystemInfo"));
         }
 
         /// <summary>
@@ -198,6 +212,38 @@ namespace ramtest_gui.Tests
         {
             Directory.CreateDirectory(Path.Combine(BaseDirectory, "config"));
             File.WriteAllText(Path.Combine(BaseDirectory, "config", name), text);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the upload server: answers every POST with 200 and keeps its body.
+    /// </summary>
+    internal static class UploadListener
+    {
+        public static readonly ConcurrentQueue<string> Bodies = new ConcurrentQueue<string>();
+        public static readonly string Url;
+
+        static UploadListener()
+        {
+            System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Url = "http://127.0.0.1:" + port + "/upload/";
+            System.Net.HttpListener listener = new System.Net.HttpListener();
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (true)
+                {
+                    System.Net.HttpListenerContext context = listener.GetContext();
+                    using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                        Bodies.Enqueue(reader.ReadToEnd());
+                    context.Response.StatusCode = 200;
+                    context.Response.Close();
+                }
+            });
         }
     }
 }

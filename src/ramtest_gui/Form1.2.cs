@@ -194,6 +194,9 @@ namespace ramtest_gui
                     // Called after SelectedSound is assigned, so it works with the newly chosen
                     // sound rather than the old one.
                     LoadSelectedSound();
+
+                    // license.bin keeps the settings, so the choice survives a restart.
+                    FileEncryptor.EncryptStringToFile(GenerateJson(newSettings), Path.Combine(baseDirectory, "license.bin"));
                 }
             };
 
