@@ -57,7 +57,7 @@ namespace ramtest_gui
             return process;
         }
 
-        private static void KillEngine(Process process)
+        internal static void KillEngine(Process process)
         {
             try
             {
