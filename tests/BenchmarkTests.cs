@@ -17,6 +17,7 @@ namespace ramtest_gui.Tests
                 form.guideButton.PerformClick();
                 Benchmark benchmark = form.benchmarkForm;
                 Assert.True(benchmark.Visible);
+                Ui.WaitFor(() => !form.memoryUpdateTimer.Enabled, 5, "free memory to pause");
                 Assert.Contains("CPU: Sample CPU 8-Core Processor", Ui.Field<TextBox>(benchmark, "hardwareTextBox").Text);
 
                 Ui.Field<Button>(benchmark, "startButton").PerformClick();
@@ -25,6 +26,9 @@ namespace ramtest_gui.Tests
 
                 form.guideButton.PerformClick();
                 Assert.Same(benchmark, form.benchmarkForm);
+                benchmark.Close();
+                Assert.True(form.memoryUpdateTimer.Enabled);
+                Assert.Null(form.benchmarkForm);
             });
         }
     }
