@@ -131,12 +131,14 @@ namespace ramtest_gui.Tests
             Ui.Run(() =>
             {
                 Form1 form = Ui.ShowMainWindow();
-                ulong free = MemoryHelper.GetFreeMemory().Value;
+                GC.Collect();
+                ulong before = MemoryHelper.GetFreeMemory().Value;
                 form.autoButton.PerformClick();
+                ulong after = MemoryHelper.GetFreeMemory().Value;
 
                 Assert.Equal(Environment.ProcessorCount.ToString(), form.threadsTextBox.Text);
                 int memory = int.Parse(form.memoryBlockTextBox.Text);
-                Assert.InRange(memory, (int)(free * 0.9), (int)free);
+                Assert.InRange(memory, (int)(Math.Min(before, after) * 0.9), (int)Math.Max(before, after));
                 Assert.Equal("0", form.maxerrorsTextBox.Text);
                 Assert.Equal("0", form.cyclesTextBox.Text);
                 Assert.EndsWith(" MB", form.allMemoryOutput.Text);

@@ -5,8 +5,9 @@
  * stopwatch restarts on the first CYCLE line. The run finishes once, on the second CYCLE line or
  * when the engine exits: the engine is killed and the dialog shows the pass time and the mean of
  * the BANDWIDTH values. Engine output and exit arrive on background threads and are handed to the
- * UI thread with BeginInvoke. Closing the dialog kills a running engine. The title bar and caption
- * label move the window when dragged.
+ * UI thread with BeginInvoke. Closing the dialog kills a running engine. BorderlessDialog supplies
+ * the window chrome: the title bar with the X button that closes the dialog, dragging by the bar
+ * and its caption, and the scaling.
  */
 using System;
 using System.Collections.Generic;
@@ -18,7 +19,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ramtest_gui
 {
-    public class Benchmark : Form
+    public class Benchmark : BorderlessDialog
     {
         /// <summary>
         /// The main window: supplies Threads and Memory and starts the engine.
@@ -43,9 +44,6 @@ namespace ramtest_gui
         private int cycleLineCount;
         private double bandwidthSum;
         private int bandwidthCount;
-        private bool dragging = false;
-        private Point dragCursorPoint;
-        private Point dragFormPoint;
 
         /// <summary>
         /// The size is set before scaling so the owner can centre the window using Width and
@@ -54,12 +52,10 @@ namespace ramtest_gui
         public Benchmark(Form1 owner, string preset)
         {
             this.owner = owner;
-            this.Icon = Properties.Resources.pcstonks;
             CustomizeForm();
             ShowHardware(preset);
             ShowRunParameters();
-            ApplyDpiScaling();
-            UIUtils.ApplyGlobalScaling(this, GlobalSettings.ScaleFactor);
+            ApplyScaling();
         }
 
         /// <summary>
@@ -69,40 +65,9 @@ namespace ramtest_gui
         {
             this.AutoScaleMode = AutoScaleMode.Font;
             this.Text = "RAM Test Pro - Benchmark";
-            this.FormBorderStyle = FormBorderStyle.None;
-            this.BackColor = Color.FromArgb(40, 43, 55);
             this.Size = new Size(420, 330);
 
-            Panel titleBar = new Panel();
-            titleBar.Height = 40;
-            titleBar.Dock = DockStyle.Top;
-            titleBar.BackColor = Color.FromArgb(20, 20, 30);
-            this.Controls.Add(titleBar);
-
-            Label formNameLabel = new Label();
-            formNameLabel.Text = "Benchmark";
-            formNameLabel.AutoSize = true;
-            formNameLabel.Font = new Font("Calibri", 14, FontStyle.Bold);
-            formNameLabel.ForeColor = Color.White;
-            formNameLabel.Location = new Point(10, 10);
-            titleBar.Controls.Add(formNameLabel);
-
-            RoundButtonWithTextOffset closeButton = new RoundButtonWithTextOffset();
-            closeButton.Size = new Size(30, 30);
-            closeButton.FlatStyle = FlatStyle.Flat;
-            closeButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            closeButton.FlatAppearance.BorderSize = 0;
-            closeButton.Text = "X";
-            closeButton.Font = new Font("Calibri", 14, FontStyle.Bold);
-            closeButton.DefaultBackColor = Color.FromArgb(20, 20, 30);
-            closeButton.BackColor = Color.FromArgb(20, 20, 30);
-            closeButton.MouseDownBackColor = Color.FromArgb(54, 54, 69);
-            closeButton.ForeColor = Color.FromArgb(132, 87, 216);
-            closeButton.HoverBackColor = Color.FromArgb(34, 34, 49);
-            closeButton.TextOffsetY = 0;
-            closeButton.Location = new Point(titleBar.Width - 30, 5);
-            closeButton.Click += (sender, e) => this.Close();
-            titleBar.Controls.Add(closeButton);
+            AddTitleBar("Benchmark");
 
             this.hardwareTextBox = new TextBox();
             this.hardwareTextBox.Multiline = true;
@@ -149,9 +114,6 @@ namespace ramtest_gui
             // Two lines high, so a long exception message from StartEngine can wrap.
             this.statusLabel = CreateLabel(new Point(20, 276), new Size(380, 44), 11F, FontStyle.Bold, Color.White);
             this.statusLabel.TextAlign = ContentAlignment.TopCenter;
-
-            AddDraggableControl(titleBar);
-            AddDraggableControl(formNameLabel);
         }
 
         /// <summary>
@@ -341,41 +303,6 @@ namespace ramtest_gui
             runFinished = true;
             Form1.KillEngine(engineProcess);
             base.OnFormClosed(e);
-        }
-
-        /// <summary>
-        /// Lets the user move the window by dragging the control.
-        /// </summary>
-        private void AddDraggableControl(Control control)
-        {
-            control.MouseDown += (sender, e) =>
-            {
-                dragging = true;
-                dragCursorPoint = Cursor.Position;
-                dragFormPoint = this.Location;
-            };
-
-            control.MouseMove += (sender, e) =>
-            {
-                if (dragging)
-                {
-                    Point offset = Point.Subtract(Cursor.Position, new Size(dragCursorPoint));
-                    this.Location = Point.Add(dragFormPoint, new Size(offset));
-                }
-            };
-
-            control.MouseUp += (sender, e) => dragging = false;
-        }
-
-        /// <summary>
-        /// Scales the form from the 96-DPI layout by the screen's DPI.
-        /// </summary>
-        private void ApplyDpiScaling()
-        {
-            using (Graphics graphics = this.CreateGraphics())
-            {
-                this.Scale(new SizeF(graphics.DpiX / 96f, graphics.DpiY / 96f));
-            }
         }
     }
 }

@@ -4,8 +4,9 @@
  * drop-down that picks the error sound ("beep" or "exclamation"). The constructor takes the
  * current values and shows them. Save copies the controls' state into the public properties and
  * closes the dialog with DialogResult.OK; Cancel and the X button close it with
- * DialogResult.Cancel and leave the properties at the values passed in. The title bar and caption
- * label share three drag fields that move the window.
+ * DialogResult.Cancel and leave the properties at the values passed in. BorderlessDialog supplies
+ * the window chrome: the title bar with its X button, dragging by the bar and its caption, and the
+ * scaling.
  */
 using System;
 using System.Drawing;
@@ -13,7 +14,7 @@ using System.Windows.Forms;
 
 namespace ramtest_gui
 {
-    public class SettingsForm : Form
+    public class SettingsForm : BorderlessDialog
     {
         /// <summary>
         /// The two values the sound drop-down offers, in display order. The caller maps these exact
@@ -29,17 +30,6 @@ namespace ramtest_gui
         private CustomComboBox soundComboBox;
         private RoundButtonWithTextOffset saveButton;
         private RoundButtonWithTextOffset cancelButton;
-        /// <summary>
-        /// Shared by the drag handlers of the title bar and the caption label: mouse down sets it,
-        /// mouse up clears it, and mouse move repositions the form only while it is true.
-        /// </summary>
-        private bool dragging = false;
-        /// <summary>
-        /// Screen positions of the cursor and of the form, captured at mouse down. Mouse move adds
-        /// the cursor's travel from dragCursorPoint to dragFormPoint.
-        /// </summary>
-        private Point dragCursorPoint;
-        private Point dragFormPoint;
 
         private System.ComponentModel.IContainer components = null;
 
@@ -72,11 +62,9 @@ namespace ramtest_gui
             LargePagesEnabled = largePagesEnabled;
             SelectedSound = selectedSound;
 
-            this.Icon = Properties.Resources.pcstonks;
             InitializeComponent();
             CustomizeForm();
-            ApplyDpiScaling();
-            UIUtils.ApplyGlobalScaling(this, GlobalSettings.ScaleFactor);
+            ApplyScaling();
         }
 
         /// <summary>
@@ -86,42 +74,10 @@ namespace ramtest_gui
         private void CustomizeForm()
         {
             this.Text = "RAM Test Pro - Settings";
-            this.FormBorderStyle = FormBorderStyle.None;
-            this.BackColor = Color.FromArgb(40, 43, 55);
             this.Size = new Size(400, 330);
             this.StartPosition = FormStartPosition.CenterScreen;
 
-            Panel titleBar = new Panel();
-            titleBar.Height = 40;
-            titleBar.Dock = DockStyle.Top;
-            titleBar.BackColor = Color.FromArgb(20, 20, 30);
-            this.Controls.Add(titleBar);
-
-            Label formNameLabel = new Label();
-            formNameLabel.Text = "Settings";
-            formNameLabel.AutoSize = true;
-            formNameLabel.Font = new Font("Calibri", 14, FontStyle.Bold);
-            formNameLabel.ForeColor = Color.White;
-            formNameLabel.Location = new Point(10, 10);
-            titleBar.Controls.Add(formNameLabel);
-
-            RoundButtonWithTextOffset closeButton = new RoundButtonWithTextOffset();
-            closeButton.Size = new Size(30, 30);
-            closeButton.FlatStyle = FlatStyle.Flat;
-            closeButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            closeButton.FlatAppearance.BorderSize = 0;
-            closeButton.Text = "X";
-            closeButton.Font = new Font("Calibri", 14, FontStyle.Bold);
-            closeButton.DefaultBackColor = Color.FromArgb(20, 20, 30);
-            closeButton.BackColor = Color.FromArgb(20, 20, 30);
-            closeButton.MouseDownBackColor = Color.FromArgb(54, 54, 69);
-            closeButton.ForeColor = Color.FromArgb(132, 87, 216);
-            closeButton.HoverBackColor = Color.FromArgb(34, 34, 49);
-            closeButton.TextOffsetY = 0;
-            // The title bar is docked, so its width is already the form's width here.
-            closeButton.Location = new Point(titleBar.Width - 30, 5);
-            closeButton.Click += new EventHandler(CancelButton_Click);
-            titleBar.Controls.Add(closeButton);
+            AddTitleBar("Settings", CancelButton_Click);
 
             // One row every 30 pixels below the title bar.
             this.testResultPopupCheckBox = CreateCheckBox("Show test result popup", TestResultPopupEnabled, 55);
@@ -158,11 +114,6 @@ namespace ramtest_gui
             this.cancelButton = CreateDialogButton("Cancel", new Point(210, 275));
             this.cancelButton.Click += new EventHandler(CancelButton_Click);
             this.Controls.Add(this.cancelButton);
-
-            // Lets the user drag the window by the title bar or by its caption label. Mouse events
-            // over the label go to the label, so it needs its own handlers.
-            AddDraggableControl(titleBar);
-            AddDraggableControl(formNameLabel);
         }
 
         /// <summary>
@@ -231,53 +182,6 @@ namespace ramtest_gui
         {
             this.DialogResult = DialogResult.Cancel;
             this.Close();
-        }
-
-        /// <summary>
-        /// Attaches drag behaviour to a control. The lambdas move this form, whichever child was
-        /// pressed.
-        /// </summary>
-        private void AddDraggableControl(Control control)
-        {
-            control.MouseDown += (sender, e) =>
-            {
-                dragging = true;
-                dragCursorPoint = Cursor.Position;
-                dragFormPoint = this.Location;
-            };
-
-            control.MouseMove += (sender, e) =>
-            {
-                if (dragging)
-                {
-                    // Cursor.Position gives screen coordinates, so the form moves by the cursor's
-                    // travel since mouse down whichever control raised the event.
-                    Point currentCursorPoint = Cursor.Position;
-                    Point offset = Point.Subtract(currentCursorPoint, new Size(dragCursorPoint));
-                    this.Location = Point.Add(dragFormPoint, new Size(offset));
-                }
-            };
-
-            control.MouseUp += (sender, e) =>
-            {
-                dragging = false;
-            };
-        }
-
-        /// <summary>
-        /// Scales the form and its children from the 96-DPI baseline by the screen's DPI on each
-        /// axis. At 144 DPI both factors are 1.5, so a 400 x 330 form becomes 600 x 495.
-        /// </summary>
-        private void ApplyDpiScaling()
-        {
-            using (Graphics graphics = this.CreateGraphics())
-            {
-                float dpiX = graphics.DpiX;
-                float dpiY = graphics.DpiY;
-                float scaleX = dpiX / 96f;
-                float scaleY = dpiY / 96f;
-                this.Scale(new SizeF(scaleX, scaleY));
-            }
         }
 
         /// <summary>
