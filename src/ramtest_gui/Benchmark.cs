@@ -63,7 +63,6 @@ namespace ramtest_gui
         /// </summary>
         private void CustomizeForm()
         {
-            this.AutoScaleMode = AutoScaleMode.Font;
             this.Text = "RAM Test Pro - Benchmark";
             this.Size = new Size(420, 330);
 

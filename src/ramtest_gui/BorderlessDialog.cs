@@ -32,6 +32,7 @@ namespace ramtest_gui
         /// </summary>
         public BorderlessDialog()
         {
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.Icon = Properties.Resources.pcstonks;
             this.FormBorderStyle = FormBorderStyle.None;
             this.BackColor = Color.FromArgb(40, 43, 55);

@@ -15,8 +15,6 @@ namespace ramtest_gui
     {
         private TextBox helpTextBox;
 
-        private System.ComponentModel.IContainer components = null;
-
         /// <summary>
         /// The version is only shown, on the last line of the help text. Scaling runs last so it
         /// applies to the finished layout, first by screen DPI and then by
@@ -24,7 +22,6 @@ namespace ramtest_gui
         /// </summary>
         public HelpForm(string version)
         {
-            InitializeComponent();
             CustomizeForm();
             helpTextBox.Text = BuildHelpText(version);
             ApplyScaling();
@@ -87,30 +84,6 @@ namespace ramtest_gui
         {
             helpTextBox.SelectionStart = 0;
             helpTextBox.SelectionLength = 0;
-        }
-
-        /// <summary>
-        /// Disposes the container created in InitializeComponent before the base form releases its
-        /// own resources.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Sets starting values; CustomizeForm later replaces the size and title set here.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            components = new System.ComponentModel.Container();
-            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            ClientSize = new System.Drawing.Size(800, 450);
-            Text = "HelpForm";
         }
     }
 }

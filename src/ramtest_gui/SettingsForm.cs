@@ -31,8 +31,6 @@ namespace ramtest_gui
         private RoundButtonWithTextOffset saveButton;
         private RoundButtonWithTextOffset cancelButton;
 
-        private System.ComponentModel.IContainer components = null;
-
         /// <summary>
         /// The six properties below hold the values passed to the constructor until Save
         /// replaces them with the state of the controls. Cancel and X leave them untouched.
@@ -62,7 +60,6 @@ namespace ramtest_gui
             LargePagesEnabled = largePagesEnabled;
             SelectedSound = selectedSound;
 
-            InitializeComponent();
             CustomizeForm();
             ApplyScaling();
         }
@@ -182,30 +179,6 @@ namespace ramtest_gui
         {
             this.DialogResult = DialogResult.Cancel;
             this.Close();
-        }
-
-        /// <summary>
-        /// Disposes the container created in InitializeComponent before the base form releases its
-        /// own resources.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-            {
-                components.Dispose();
-            }
-            base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Sets starting values; CustomizeForm later replaces the size and title set here.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            components = new System.ComponentModel.Container();
-            AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            ClientSize = new System.Drawing.Size(800, 450);
-            Text = "SettingsForm";
         }
     }
 }
