@@ -37,20 +37,22 @@ public class CustomProgressBar : ProgressBar
     // Override the OnPaint to control the appearance of the progress bar
     protected override void OnPaint(PaintEventArgs e)
     {
-        // The filled width is this rectangle's width times Value / Maximum: a 200-pixel rectangle
-        // at Value 30 of 100 gives 60 pixels.
-        Rectangle rect = e.ClipRectangle;
+        // The filled width is the control's width times Value / Maximum, whatever part of it is
+        // being repainted: a 200-pixel bar at Value 30 of 100 gives 60 pixels.
+        Rectangle rect = this.ClientRectangle;
         Graphics g = e.Graphics;
 
         // Draw the background
-        e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(85, 82, 102)), rect);
+        using (SolidBrush background = new SolidBrush(Color.FromArgb(85, 82, 102)))
+            e.Graphics.FillRectangle(background, rect);
 
         // Calculate the width of the bar based on the progress
         rect.Width = (int)((rect.Width * ((double)Value / Maximum)));
 
         // Only draw the filled portion if it has a positive width
         if (rect.Width > 0)
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(132, 87, 216)), rect);
+            using (SolidBrush fill = new SolidBrush(Color.FromArgb(132, 87, 216)))
+                e.Graphics.FillRectangle(fill, rect);
 
         // Draw the text on top if it's set
         if (!string.IsNullOrEmpty(ProgressText))

@@ -1,8 +1,8 @@
 /*
  * Paints a flat button as a filled rounded rectangle with centred text, and clips the control to
- * the same shape through its Region. GetCurrentBackColor chooses the fill colour from the enabled
- * and hover states. The mouse and enabled-change overrides keep those states current and call
- * Invalidate, so the next paint picks them up. Each colour and the corner size are exposed as
+ * the same shape through its Region. GetCurrentBackColor chooses the fill colour from the enabled,
+ * pressed and hover states. The mouse and enabled-change overrides keep those states current and
+ * call Invalidate, so the next paint picks them up. Each colour and the corner size are exposed as
  * properties whose setters trigger a repaint.
  */
 using System;
@@ -19,6 +19,7 @@ public class RoundButton : Button
     /// </summary>
     private int borderRadius = 20; // Default border radius for rounded corners
     private bool isHovered = false; // Track if the mouse is hovering over the button
+    private bool isPressed = false; // Track if the mouse button is held down on the button
 
     // Default background color
     private Color defaultBackColor = Color.Purple;
@@ -39,6 +40,8 @@ public class RoundButton : Button
         set
         {
             borderRadius = value;
+            using (GraphicsPath path = GetRoundRectanglePath(new Rectangle(0, 0, Width, Height), borderRadius))
+                this.Region = new Region(path);
             this.Invalidate(); // Redraw to apply the new border radius
         }
     }
@@ -137,7 +140,8 @@ public class RoundButton : Button
         // Setting Region clips both drawing and mouse hit-testing to the rounded shape, so the
         // corners show the parent and clicks there miss the button. It is rebuilt on every resize
         // because the path depends on Width and Height.
-        this.Region = new Region(GetRoundRectanglePath(new Rectangle(0, 0, Width, Height), borderRadius));
+        using (GraphicsPath path = GetRoundRectanglePath(new Rectangle(0, 0, Width, Height), borderRadius))
+            this.Region = new Region(path);
     }
 
     // Method to create a rounded rectangle path
@@ -158,11 +162,14 @@ public class RoundButton : Button
     // Method to get the current background color based on the button state
     private Color GetCurrentBackColor()
     {
-        // Disabled takes priority over hover, and hover over the default; the mouse-down colour is
-        // never returned.
+        // Disabled takes priority over pressed, pressed over hover, and hover over the default.
         if (!this.Enabled)
         {
             return disabledBackColor;
+        }
+        if (isPressed)
+        {
+            return mouseDownBackColor;
         }
         if (isHovered)
         {
@@ -219,7 +226,9 @@ public class RoundButton : Button
             base.OnMouseDown(mevent);
             if (this.Enabled)
             {
+                isPressed = true;
                 this.BackColor = mouseDownBackColor;
+                this.Invalidate(); // Redraw to apply the mouse down color
             }
         }
         catch (Exception)
@@ -234,6 +243,7 @@ public class RoundButton : Button
         try
         {
             base.OnMouseUp(mevent);
+            isPressed = false;
             if (this.Enabled)
             {
                 // Hover is recomputed from the cursor's screen position converted to client

@@ -118,7 +118,8 @@ public class RoundButtonWithTextOffset : RoundButton
         {
             // Rebuilt on every radius change and every resize, because the path depends on both
             // the radius and the control size.
-            this.Region = new Region(GetRoundRectanglePath(new Rectangle(0, 0, Width, Height), BorderRadius));
+            using (GraphicsPath path = GetRoundRectanglePath(new Rectangle(0, 0, Width, Height), BorderRadius))
+                this.Region = new Region(path);
         }
         else
         {
@@ -191,7 +192,9 @@ public class RoundButtonWithTextOffset : RoundButton
     {
         base.OnEnabledChanged(e);
         // Runs after RoundButton's handler has set BackColor and cleared RoundButton's hover flag,
-        // so the colour chosen here wins; this class's own isHovered is not cleared.
+        // so the colour chosen here wins. This class's own isHovered is taken from the cursor's
+        // position, because no mouse leave arrives while the button is disabled.
+        isHovered = this.ClientRectangle.Contains(this.PointToClient(Cursor.Position));
         this.BackColor = this.Enabled ? (isHovered ? HoverBackColor : DefaultBackColor) : DisabledBackColor;
     }
 }

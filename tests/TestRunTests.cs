@@ -1,10 +1,13 @@
 /*
  * Running a memory test from the main window with the engine stand-in: a run ended by Stop, a run
- * ended by max errors with faulty memory standing in, and a start refused for an empty box.
+ * ended by max errors with faulty memory standing in, a start refused for an empty box, and the
+ * progress fill when only part of the bar is repainted.
  */
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ramtest_gui.Tests
@@ -92,6 +95,28 @@ namespace ramtest_gui.Tests
                 Assert.Contains("Enter Threads and Memory above 0", form.statusTextBox.Text);
                 Assert.True(form.startTestButton.Enabled);
                 Assert.Null(form.testProcess);
+            });
+        }
+
+        class PartlyRepaintedBar : CustomProgressBar
+        {
+            public void Repaint(Graphics g, Rectangle part) => OnPaint(new PaintEventArgs(g, part));
+        }
+
+        [Fact]
+        public void ProgressFillKeepsItsLengthWhenPartOfTheBarIsRepainted()
+        {
+            Ui.Run(() =>
+            {
+                using (var bar = new PartlyRepaintedBar { Size = new Size(200, 20), Value = 30 })
+                using (var bitmap = new Bitmap(200, 20))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    // 30 of 100 fills x 0 to 60 of the bar, so its repainted right half stays unfilled.
+                    bar.Repaint(g, new Rectangle(100, 0, 100, 20));
+                    Assert.Equal(Color.FromArgb(85, 82, 102).ToArgb(), bitmap.GetPixel(115, 10).ToArgb());
+                    Assert.Equal(Color.FromArgb(132, 87, 216).ToArgb(), bitmap.GetPixel(30, 10).ToArgb());
+                }
             });
         }
     }

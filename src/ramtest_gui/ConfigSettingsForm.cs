@@ -3,8 +3,8 @@
  * and lets the user switch to another .cfg file. The constructor builds the controls, makes sure
  * the config folder exists, then loads and validates the current file through ConfigValidator
  * against the shared term set. When the user picks a file, the dialog checks that it lies under
- * the program's config folder and validates it. It then stores only the file's name in
- * current_config.txt and raises ConfigUpdated with that name. The title bar and caption label
+ * the program's config folder and validates it. It then stores the file's path below that folder in
+ * current_config.txt and raises ConfigUpdated with that path. The title bar and caption label
  * share three drag fields that move the window.
  */
 using System;
@@ -220,9 +220,6 @@ namespace ramtest_gui
             // over the label go to the label, so it needs its own handlers.
             AddDraggableControl(titleBar);
             AddDraggableControl(formNameLabel);
-
-            // Writes into both text boxes, so this call must stay after they are created.
-            LoadConfigFile();
         }
 
 
@@ -258,7 +255,7 @@ namespace ramtest_gui
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 string selectedFilePath = Path.GetFullPath(openFileDialog.FileName);
-                string configFolderFullPath = Path.GetFullPath(configFolderPath);
+                string configFolderFullPath = Path.GetFullPath(configFolderPath) + Path.DirectorySeparatorChar;
                 if (!selectedFilePath.StartsWith(configFolderFullPath, StringComparison.OrdinalIgnoreCase))
                 {
                     ShowMessage("File not loaded. Please select test config from the program's config directory.");
@@ -272,10 +269,10 @@ namespace ramtest_gui
                 {
                     textBoxConfig.Text = configContent;
                     ShowMessage($"Config file '{Path.GetFileName(selectedFilePath)}' loaded and applied for test");
-                    // Only the file name is kept, because LoadConfigFile rebuilds the full path by
-                    // combining it with the config folder. For example, choosing config\fast.cfg
-                    // stores "fast.cfg".
-                    test_config = Path.GetFileName(selectedFilePath);
+                    // The path below the config folder is kept, because LoadConfigFile rebuilds the
+                    // full path by combining it with the config folder. For example, choosing
+                    // config\fast.cfg stores "fast.cfg", and config\ddr5\fast.cfg "ddr5\fast.cfg".
+                    test_config = selectedFilePath.Substring(configFolderFullPath.Length);
                     // Persisting the choice here makes LoadConfigFile open this file the next time
                     // the dialog is created.
                     File.WriteAllText(Path.Combine(configFolderPath, "current_config.txt"), test_config);
@@ -354,18 +351,26 @@ namespace ramtest_gui
         }
 
         /// <summary>
+        /// Counts the messages shown, so only the newest one's delay hides the label.
+        /// </summary>
+        private int messageCount;
+
+        /// <summary>
         /// async void lets callers continue at once. The label appears immediately, and the await
-        /// hands the UI thread back for 30 seconds (30000 ms) before the label is hidden.
+        /// hands the UI thread back for 30 seconds (30000 ms) before the label is hidden, unless a
+        /// newer message has been shown meanwhile.
         /// </summary>
         private async void ShowMessage(string message)
         {
+            int shown = ++messageCount;
             this.messageLabel.Text = string.Empty;
             this.messageLabel.Text = message;
             this.messageLabel.Visible = true;
 
             await Task.Delay(30000);
 
-            this.messageLabel.Visible = false;
+            if (shown == messageCount)
+                this.messageLabel.Visible = false;
         }
 
         /// <summary>

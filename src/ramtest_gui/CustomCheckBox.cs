@@ -14,6 +14,7 @@ namespace ramtest_gui
     public class CustomCheckBox : Control
     {
         private bool _checked;
+        private bool isHovered;
 
         public bool Checked
         {
@@ -71,8 +72,8 @@ namespace ramtest_gui
             // repaints caused by hover and click.
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.SupportsTransparentBackColor, true);
             this.BackColor = Color.Transparent;
-            this.MouseEnter += (s, e) => Invalidate();
-            this.MouseLeave += (s, e) => Invalidate();
+            this.MouseEnter += (s, e) => { isHovered = true; Invalidate(); };
+            this.MouseLeave += (s, e) => { isHovered = false; Invalidate(); };
             this.MouseClick += (s, e) =>
             {
                 if (this.Enabled)
@@ -143,15 +144,16 @@ namespace ramtest_gui
             {
                 using (GraphicsPath checkMarkPath = GetCheckMarkPath(boxRect))
                 using (SolidBrush checkMarkBrush = new SolidBrush(CheckMarkColor))
+                using (Pen checkMarkPen = new Pen(CheckMarkColor, CheckMarkThickness))
                 {
                     g.FillPath(checkMarkBrush, checkMarkPath);
-                    g.DrawPath(new Pen(CheckMarkColor, CheckMarkThickness), checkMarkPath);
+                    g.DrawPath(checkMarkPen, checkMarkPath);
                 }
             }
 
             // When the control is disabled, DisabledTextColor is used whatever the checked state;
-            // otherwise the color follows Checked.
-            using (SolidBrush textBrush = new SolidBrush(this.Enabled ? (Checked ? TextCheckedColor : TextUncheckedColor) : DisabledTextColor))
+            // otherwise TextHoverColor while the mouse is over it, else the color follows Checked.
+            using (SolidBrush textBrush = new SolidBrush(this.Enabled ? (isHovered ? TextHoverColor : (Checked ? TextCheckedColor : TextUncheckedColor)) : DisabledTextColor))
             {
                 g.DrawString(this.Text, this.Font, textBrush, boxRect.Right + 5, (this.Height - (int)textSize.Height) / 2);
             }

@@ -98,6 +98,7 @@ namespace ramtest_gui
             authorLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             int padding = 6;
             authorLabel.Location = new Point(ClientSize.Width - authorLabel.Width - padding, ClientSize.Height - authorLabel.Height - padding);
+            Controls.Add(authorLabel);
 
             // Caption buttons sit right-to-left in 30-pixel steps: close at width-30, minimize at
             // width-60, settings at width-90, help at width-120. The Right|Top anchor keeps them
@@ -198,6 +199,7 @@ namespace ramtest_gui
                     // license.bin keeps the settings, so the choice survives a restart.
                     FileEncryptor.EncryptStringToFile(GenerateJson(newSettings), Path.Combine(baseDirectory, "license.bin"));
                 }
+                settingsForm.Dispose();
             };
 
             headerPanel.Controls.Add(settingsButton);
@@ -320,6 +322,7 @@ namespace ramtest_gui
                 };
 
                 configSettingsForm.ShowDialog();
+                configSettingsForm.Dispose();
             };
 
             outputPanel2.Controls.Add(configSettingsButton);

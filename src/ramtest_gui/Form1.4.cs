@@ -544,7 +544,7 @@ namespace ramtest_gui
             int threads;
             int memoryBlock;
 
-            if (int.TryParse(threadsTextBox.Text, out threads) && int.TryParse(memoryBlockTextBox.Text, out memoryBlock))
+            if (int.TryParse(threadsTextBox.Text, out threads) && threads != 0 && int.TryParse(memoryBlockTextBox.Text, out memoryBlock))
             {
                 int result = (int)(Math.Round((memoryBlock / (double)threads) / 2) * 2);
 
@@ -558,7 +558,7 @@ namespace ramtest_gui
             else
             {
                 // Clears the output when either box holds text that is not an integer, including
-                // when it is empty.
+                // when it is empty, or when the thread count is zero.
                 allMemoryOutput.Text = "";
             }
         }
