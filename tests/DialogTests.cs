@@ -14,7 +14,7 @@ namespace ramtest_gui.Tests
         /// <summary>
         /// Opens the settings, ticks two options, picks the other sound and leaves by the button named.
         /// </summary>
-        private static void ChangeSettings(Form1 form, string button)
+        internal static void ChangeSettings(Form1 form, string button)
         {
             Ui.OnModal(dialog =>
             {

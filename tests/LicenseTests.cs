@@ -113,13 +113,7 @@ namespace ramtest_gui.Tests
                 Ui.ResetProgramFolder();
                 Form1 form = Ui.ShowMainWindow();
                 Ui.WaitFor(() => File.Exists(LicensePath), what: "license.bin", form: form);
-                Ui.OnModal(dialog =>
-                {
-                    Ui.Field<CustomCheckBox>(dialog, "largePagesCheckBox").Checked = true;
-                    Ui.Field<CustomComboBox>(dialog, "soundComboBox").SelectedItem = "exclamation";
-                    Ui.Field<RoundButtonWithTextOffset>(dialog, "saveButton").PerformClick();
-                });
-                ((System.Windows.Forms.Button)Ui.AllControls(form).First(c => c.Text == "⚙")).PerformClick();
+                DialogTests.ChangeSettings(form, "saveButton");
                 form.Close();
 
                 StartOnce(out Form1 restarted);

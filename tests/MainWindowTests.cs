@@ -183,14 +183,8 @@ namespace ramtest_gui.Tests
                 var notices = Ui.OnModal(dialog =>
                 {
                     if (dialog is ConfigSettingsForm)
-                    {
                         shown = Ui.AllControls(dialog).OfType<TextBox>().First().Text;
-                        dialog.Close();
-                    }
-                    else
-                    {
-                        dialog.Close();
-                    }
+                    dialog.Close();
                 }, 3);
                 form.configSettingsButton.PerformClick();
                 Assert.Contains(notices, n => n.Contains("current_config.txt not found, created new."));

@@ -13,7 +13,6 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -196,7 +195,7 @@ namespace ramtest_gui.Tests
         }
 
         /// <summary>
-        /// Removes what earlier runs left in the program folder and the registry.
+        /// Removes what earlier runs left in the program folder: config, logs and license.bin.
         /// </summary>
         public static void ResetProgramFolder()
         {
