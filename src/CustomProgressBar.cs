@@ -15,6 +15,7 @@ public class CustomProgressBar : ProgressBar
     /// </summary>
     private int previousValue = -1; // To track previous progress value
     private float scaleFactor = 1;  // To store the current scaling factor
+    private Font scaledFont;         // The font that ApplyScaling last set, disposed when replaced
 
     public CustomProgressBar()
     {
@@ -28,7 +29,9 @@ public class CustomProgressBar : ProgressBar
         this.scaleFactor = scaleFactor;
 
         // Update the font size based on the scale factor
-        this.Font = new Font("Calibri", 10 * scaleFactor, FontStyle.Bold);
+        Font oldFont = scaledFont;
+        this.Font = scaledFont = new Font("Calibri", 10 * scaleFactor, FontStyle.Bold);
+        oldFont?.Dispose();
 
         // Trigger a refresh after scaling
         this.Refresh();

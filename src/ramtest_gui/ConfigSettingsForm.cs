@@ -247,7 +247,7 @@ namespace ramtest_gui
         /// </summary>
         private void ButtonOpenConfig_Click(object sender, EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            using OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = "Configuration files (*.cfg)|*.cfg";
             openFileDialog.Title = "Load Config File";
             openFileDialog.InitialDirectory = configFolderPath;
