@@ -5,7 +5,6 @@
  * constructor's UserPaint and OwnerDrawFixed settings are what route drawing to these two
  * overrides.
  */
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 

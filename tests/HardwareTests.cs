@@ -4,7 +4,6 @@
  */
 using System;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 

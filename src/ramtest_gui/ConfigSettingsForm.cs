@@ -11,11 +11,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using System.Collections.Concurrent;
-using Microsoft.Win32;
 
 namespace ramtest_gui
 {

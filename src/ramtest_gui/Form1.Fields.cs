@@ -5,7 +5,6 @@
  * SendMessage for wheel scrolling and the kernel32 processor-count calls for the Auto button.
  */
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;

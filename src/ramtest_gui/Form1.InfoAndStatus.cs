@@ -10,15 +10,10 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Net.Http;
-using Microsoft.CSharp.RuntimeBinder;
 using System.Security.Cryptography;
-using System.Text;
 using System.IO;
-using ramtest_gui.Properties;
-using System.Diagnostics.CodeAnalysis;
 
 namespace ramtest_gui
 {

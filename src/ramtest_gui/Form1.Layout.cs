@@ -7,18 +7,12 @@
  * label. The header and its two labels share one drag state that moves the window.
  * OutputPanel2_Layout re-stacks the right-hand column each time that panel lays out.
  */
-using Microsoft.Win32;
-using Newtonsoft.Json;
 using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Diagnostics;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
-using System.Text.Json.Nodes;
-using static System.Collections.Specialized.BitVector32;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace ramtest_gui
 {

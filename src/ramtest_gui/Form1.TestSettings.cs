@@ -10,10 +10,7 @@
  */
 using System;
 using System.Drawing;
-using System.Runtime;
-using System.Text.Json;
 using System.Windows.Forms;
-using Newtonsoft.Json.Linq;
 
 namespace ramtest_gui
 {

@@ -7,17 +7,12 @@
  * was attempted and the file exists, it is passed to SendEncryptedJsonAsync.
  */
 using System;
-using System.ComponentModel;
 using System.IO;
-using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Newtonsoft.Json;
-using Label = System.Windows.Forms.Label;
 
 namespace ramtest_gui
 {
