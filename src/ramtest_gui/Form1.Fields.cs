@@ -148,7 +148,7 @@ namespace ramtest_gui
                 freeMemoryOutput.Text = freeMemory.HasValue ? freeMemory.Value + " MB" : "N/A";
             };
             processCheckTimer = new Timer { Interval = 1000 };
-            processCheckTimer.Tick += dk;
+            processCheckTimer.Tick += processCheckTimer_Tick;
 
             softID = LoadSoftID();
 

@@ -155,7 +155,7 @@ namespace ramtest_gui
         /// One HttpClient instance shared by every Form1 object, since the field is static.
         /// </summary>
         private static HttpClient client = new HttpClient();
-        private static string rrrr = null;
+        private static string cpuAndMotherboard = null;
         /// <summary>
         /// Lays out two 50-pixel boxes side by side, a full-width 100-pixel RAM box, then two
         /// 45-pixel boxes. With a panel 600 wide, outputWidth is (600 - 30) / 2 = 285 and the right
@@ -407,13 +407,13 @@ namespace ramtest_gui
             outTextBox = textBox;
         }
         /// <summary>
-        /// Recomputes the per-thread memory figure; dj does the same.
+        /// Recomputes the per-thread memory figure; memoryBlockTextBox_TextChanged does the same.
         /// </summary>
-        private void di(object sender, EventArgs e)
+        private void threadsTextBox_TextChanged(object sender, EventArgs e)
         {
             CalculateMemory();
         }
-        private void dj(object sender, EventArgs e)
+        private void memoryBlockTextBox_TextChanged(object sender, EventArgs e)
         {
             CalculateMemory();
         }
@@ -698,7 +698,7 @@ namespace ramtest_gui
         /// <summary>
         /// Handler whose only action is to call CheckProcessStatus.
         /// </summary>
-        private void dk(object s, EventArgs e)
+        private void processCheckTimer_Tick(object s, EventArgs e)
         {
             CheckProcessStatus();
         }

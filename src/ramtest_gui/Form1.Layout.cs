@@ -59,7 +59,7 @@ namespace ramtest_gui
 
             // X is counted back from the header's current width at creation time; with the default
             // Top|Left anchor the label keeps that position if the header later widens.
-            Label version = new Label
+            Label versionLabel = new Label
             {
                 Text = guiVersion,
                 AutoSize = true,
@@ -67,7 +67,7 @@ namespace ramtest_gui
                 ForeColor = Color.White,
                 Location = new Point(headerPanel.Width - 555, 12)
             };
-            headerPanel.Controls.Add(version);
+            headerPanel.Controls.Add(versionLabel);
 
             var authorLabel = new LinkLabel
             {
@@ -220,9 +220,9 @@ namespace ramtest_gui
             {
                 // The help dialog is modal and sits inside using, so it is disposed as soon as it
                 // closes.
-                using (HelpForm helpF = new HelpForm(guiVersion))
+                using (HelpForm helpForm = new HelpForm(guiVersion))
                 {
-                    helpF.ShowDialog();
+                    helpForm.ShowDialog();
                 }
             };
             headerPanel.Controls.Add(helpButton);
@@ -381,7 +381,7 @@ namespace ramtest_gui
             discordLinkLabel.LinkClicked += (sender, e) =>
             {
                 // No try/catch here, so a failure to launch the browser is thrown from the click
-                // handler. discordButton_Click1 catches that case and ignores it.
+                // handler. discordButton_Click catches that case and ignores it.
                 Process.Start(new ProcessStartInfo
                 {
                     FileName = "https://discord.gg/example",
@@ -430,7 +430,7 @@ namespace ramtest_gui
             // handlers too. The caption buttons get none, so their clicks still fire normally.
             AddDraggableControl(headerPanel);
             AddDraggableControl(titleLabel);
-            AddDraggableControl(version);
+            AddDraggableControl(versionLabel);
 
             PerformLayout();
 
@@ -533,7 +533,7 @@ namespace ramtest_gui
         /// Opens the chat invite. Any exception from Process.Start is swallowed, so a failed launch
         /// simply does nothing visible.
         /// </summary>
-        private void discordButton_Click1(object sender, EventArgs e)
+        private void discordButton_Click(object sender, EventArgs e)
         {
             string url = "https://discord.gg/example";
 
@@ -545,7 +545,7 @@ namespace ramtest_gui
                     UseShellExecute = true
                 });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

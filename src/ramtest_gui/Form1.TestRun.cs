@@ -15,7 +15,7 @@ namespace ramtest_gui
     public partial class Form1 : Form
     {
         /// <summary>
-        /// Ticks every second during a run; its Tick is dk.
+        /// Ticks every second during a run; its Tick is processCheckTimer_Tick.
         /// </summary>
         private Timer processCheckTimer;
         internal Process testProcess;

@@ -75,9 +75,9 @@ namespace ramtest_gui
                 hashStrBuilder.Append(ramModulesString + " ");
                 hashStrBuilder.Append("GPU: " + concatenatedStr);
 
-                // rrrr takes the CPU model, motherboard maker and motherboard model joined by "+",
-                // with no RAM or GPU part.
-                rrrr = cpuModel + "+" + motherboardManufacturer + "+" + motherboardModel;
+                // cpuAndMotherboard takes the CPU model, motherboard maker and motherboard model
+                // joined by "+", with no RAM or GPU part.
+                cpuAndMotherboard = cpuModel + "+" + motherboardManufacturer + "+" + motherboardModel;
                 // Hash主板CPU内存显卡信息
                 string informationToHash = CleanString(hashStrBuilder.ToString());
                 UTF8Encoding encoding = new UTF8Encoding();
