@@ -14,7 +14,7 @@ namespace ramtest_gui.Tests
             Ui.Run(() =>
             {
                 Form1 form = TestRunTests.ReadyWindow("2", "64");
-                form.guideButton.PerformClick();
+                form.benchmarkButton.PerformClick();
                 Benchmark benchmark = form.benchmarkForm;
                 Assert.True(benchmark.Visible);
                 Ui.WaitFor(() => !form.memoryUpdateTimer.Enabled, 5, "free memory to pause");
@@ -24,7 +24,7 @@ namespace ramtest_gui.Tests
                 Ui.WaitFor(() => Ui.Field<Label>(benchmark, "timeOutput").Text.EndsWith(" s"), 60, "the benchmark");
                 Assert.Matches(@"^\d+\.\d MB/s$", Ui.Field<Label>(benchmark, "bandwidthOutput").Text);
 
-                form.guideButton.PerformClick();
+                form.benchmarkButton.PerformClick();
                 Assert.Same(benchmark, form.benchmarkForm);
                 benchmark.Close();
                 Assert.True(form.memoryUpdateTimer.Enabled);

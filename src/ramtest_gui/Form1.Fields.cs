@@ -17,7 +17,7 @@ namespace ramtest_gui
     {
         internal Panel testSettingsPanel;
         internal Panel outputPanel;
-        internal Panel outputPanel2;
+        internal Panel actionsPanel;
         internal Panel statusPanel;
 
         internal Label threadsLabel;
@@ -38,9 +38,9 @@ namespace ramtest_gui
         internal Label currentCycleOutput;
         internal Label currentConfigLabel;
         internal Label bandwidthOutput;
-        internal Label license_version;
+        internal Label licenseLabel;
         /// <summary>
-        /// Declared only: nothing creates it, and OutputPanel2_Layout skips it while it is null.
+        /// Declared only: nothing creates it, and ActionsPanel_Layout skips it while it is null.
         /// </summary>
         internal Label label_update;
 
@@ -55,11 +55,11 @@ namespace ramtest_gui
         internal RoundButton stopTestButton;
         internal Button editButton;
         internal Button autoButton;
-        internal RoundButtonWithTextOffset bugRepButton;
+        internal RoundButtonWithTextOffset donateButton;
         internal RoundButtonWithTextOffset configSettingsButton;
-        internal RoundButtonWithTextOffset guideButton;
+        internal RoundButtonWithTextOffset benchmarkButton;
         /// <summary>
-        /// Declared only: nothing creates it, and OutputPanel2_Layout skips it while it is null.
+        /// Declared only: nothing creates it, and ActionsPanel_Layout skips it while it is null.
         /// </summary>
         internal RoundButtonWithTextOffset conditionalButton;
         internal LinkLabel siteLinkLabel;

@@ -5,7 +5,7 @@
  * isInitialized only at the very end. The settings and config dialogs write their results back
  * into this form's fields: bools mirrored as 0/1 numbers, and the config name mirrored into a
  * label. The header and its two labels share one drag state that moves the window.
- * OutputPanel2_Layout re-stacks the right-hand column each time that panel lays out.
+ * ActionsPanel_Layout re-stacks the right-hand column each time that panel lays out.
  */
 using System;
 using System.Drawing;
@@ -242,8 +242,8 @@ namespace ramtest_gui
             AddTestSettingsControls(testSettingsPanel);
 
             // Sits right of statusPanel (which spans x 10 to 500) and below outputPanel. Its
-            // children get no Location here; OutputPanel2_Layout places them.
-            outputPanel2 = new Panel
+            // children get no Location here; ActionsPanel_Layout places them.
+            actionsPanel = new Panel
             {
                 Location = new Point(505, 340),
                 Size = new Size(190, 220),
@@ -251,11 +251,11 @@ namespace ramtest_gui
                 BackColor = Color.FromArgb(40, 43, 55),
                 Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right
             };
-            Controls.Add(outputPanel2);
+            Controls.Add(actionsPanel);
 
             // The text is built from licenseLevel once, at this point. Its position is computed
-            // from the measured text in OutputPanel2_Layout.
-            license_version = new Label
+            // from the measured text in ActionsPanel_Layout.
+            licenseLabel = new Label
             {
                 Text = "License: " + licenseLevel,
                 ForeColor = Color.LightGray,
@@ -265,9 +265,9 @@ namespace ramtest_gui
                 Anchor = AnchorStyles.Top
             };
 
-            outputPanel2.Controls.Add(license_version); 
+            actionsPanel.Controls.Add(licenseLabel); 
 
-            bugRepButton = new RoundButtonWithTextOffset
+            donateButton = new RoundButtonWithTextOffset
             {
                 Text = "Donate",
                 Size = new Size(80, 30),
@@ -281,9 +281,8 @@ namespace ramtest_gui
 
             };
 
-            // Despite the button's label, the click goes to BugRepButton_Click, which opens the
-            // product page.
-            bugRepButton.Click += BugRepButton_Click;
+            // The click goes to DonateButton_Click, which opens the product page.
+            donateButton.Click += DonateButton_Click;
 
             configSettingsButton = new RoundButtonWithTextOffset
             {
@@ -319,9 +318,9 @@ namespace ramtest_gui
                 configSettingsForm.Dispose();
             };
 
-            outputPanel2.Controls.Add(configSettingsButton);
+            actionsPanel.Controls.Add(configSettingsButton);
 
-            guideButton = new RoundButtonWithTextOffset
+            benchmarkButton = new RoundButtonWithTextOffset
             {
                 Text = "Benchmark",
                 Size = new Size(120, 30),
@@ -336,8 +335,8 @@ namespace ramtest_gui
 
             };
 
-            guideButton.Click += guideButton_Click;
-            outputPanel2.Controls.Add(guideButton);
+            benchmarkButton.Click += benchmarkButton_Click;
+            actionsPanel.Controls.Add(benchmarkButton);
 
             siteLinkLabel = new LinkLabel
             {
@@ -363,7 +362,7 @@ namespace ramtest_gui
                 });
             };
 
-            outputPanel2.Controls.Add(siteLinkLabel);
+            actionsPanel.Controls.Add(siteLinkLabel);
 
             discordLinkLabel = new LinkLabel
             {
@@ -390,13 +389,13 @@ namespace ramtest_gui
                 });
             };
 
-            outputPanel2.Controls.Add(discordLinkLabel);
+            actionsPanel.Controls.Add(discordLinkLabel);
 
             // The handler is attached before PerformLayout, so the column is positioned right
             // away. At that point label_update and conditionalButton are skipped if they are still
             // null.
-            outputPanel2.Layout += OutputPanel2_Layout;
-            outputPanel2.PerformLayout();
+            actionsPanel.Layout += ActionsPanel_Layout;
+            actionsPanel.PerformLayout();
 
 
             // Top-right panel, 335x280, filled by AddOutputControls.
@@ -468,7 +467,7 @@ namespace ramtest_gui
         /// <summary>
         /// Opens the product page (with a trailing slash) in the default browser through the shell.
         /// </summary>
-        private void BugRepButton_Click(object sender, EventArgs e)
+        private void DonateButton_Click(object sender, EventArgs e)
         {
             string url = "https://aldebex.example/ram-test-pro/";
 
@@ -485,7 +484,7 @@ namespace ramtest_gui
         /// GenerateJson(newSettings) only when the window is created, so bringing an existing
         /// window back does not refresh it.
         /// </summary>
-        private void guideButton_Click(object sender, EventArgs e)
+        private void benchmarkButton_Click(object sender, EventArgs e)
         {
 
             if (benchmarkForm == null || benchmarkForm.IsDisposed)
@@ -589,16 +588,16 @@ namespace ramtest_gui
         /// there is twice as much space below the column as above it. Items that are null are left
         /// out of both the sum and the placement.
         /// </summary>
-        private void OutputPanel2_Layout(object sender, LayoutEventArgs e)
+        private void ActionsPanel_Layout(object sender, LayoutEventArgs e)
         {
             SizeF licenseSize;
             SizeF labelSize = new SizeF(0, 0); 
 
             // The graphics object is disposed by using. The text sizes it measures are used to
             // center the two labels.
-            using (var g = outputPanel2.CreateGraphics())
+            using (var g = actionsPanel.CreateGraphics())
             {
-                licenseSize = g.MeasureString(license_version.Text, license_version.Font);
+                licenseSize = g.MeasureString(licenseLabel.Text, licenseLabel.Font);
 
                 if (label_update != null)
                 {
@@ -620,30 +619,30 @@ namespace ramtest_gui
                 totalHeight += conditionalButton.Height + 7; 
             }
 
-            totalHeight += guideButton.Height + 7; 
+            totalHeight += benchmarkButton.Height + 7; 
             totalHeight += configSettingsButton.Height + 5; 
             totalHeight += siteLinkLabel.Height + 2; 
             totalHeight += discordLinkLabel.Height + 2; 
 
-            // Example: panel height 220, license text about 16 (16+7=23), guide 30+7=37, config
+            // Example: panel height 220, license text about 16 (16+7=23), benchmark 30+7=37, config
             // 30+5=35, two links 20+2 each (44), giving 139; y = (220-139)/3 = 27. If the contents
             // are taller than the panel, y goes negative and the top item is cut off.
-            int y = (outputPanel2.Height - totalHeight) / 3;
+            int y = (actionsPanel.Height - totalHeight) / 3;
 
-            license_version.Location = new Point(
-                (outputPanel2.Width - (int)licenseSize.Width) / 2,
+            licenseLabel.Location = new Point(
+                (actionsPanel.Width - (int)licenseSize.Width) / 2,
                 y
             );
 
             // Each later item starts at the previous Bottom plus the same gap used in the sum
             // above. The sum and the placements must change together, or the vertical centering
             // drifts.
-            y = license_version.Bottom + 7;
+            y = licenseLabel.Bottom + 7;
 
             if (label_update != null)
             {
                 label_update.Location = new Point(
-                    (outputPanel2.Width - (int)labelSize.Width) / 2,
+                    (actionsPanel.Width - (int)labelSize.Width) / 2,
                     y
                 );
 
@@ -653,37 +652,37 @@ namespace ramtest_gui
             if (conditionalButton != null)
             {
                 conditionalButton.Location = new Point(
-                    (outputPanel2.Width - conditionalButton.Width) / 2,
+                    (actionsPanel.Width - conditionalButton.Width) / 2,
                     y
                 );
                 y = conditionalButton.Bottom + 7;
             }
 
-            guideButton.Location = new Point(
-                (outputPanel2.Width - guideButton.Width) / 2,
+            benchmarkButton.Location = new Point(
+                (actionsPanel.Width - benchmarkButton.Width) / 2,
                 y
             );
 
-            y = guideButton.Bottom + 7;
+            y = benchmarkButton.Bottom + 7;
 
             configSettingsButton.Location = new Point(
-                (outputPanel2.Width - configSettingsButton.Width) / 2,
+                (actionsPanel.Width - configSettingsButton.Width) / 2,
                 y
             );
 
             y = configSettingsButton.Bottom + 5;
 
-            // The links have a fixed width of 120, the same as the guide and config buttons, so
+            // The links have a fixed width of 120, the same as the benchmark and config buttons, so
             // those four items share left edges.
             siteLinkLabel.Location = new Point(
-                (outputPanel2.Width - siteLinkLabel.Width) / 2,
+                (actionsPanel.Width - siteLinkLabel.Width) / 2,
                 y
             );
 
             y = siteLinkLabel.Bottom + 2;
 
             discordLinkLabel.Location = new Point(
-                (outputPanel2.Width - discordLinkLabel.Width) / 2,
+                (actionsPanel.Width - discordLinkLabel.Width) / 2,
                 y
             );
         }
