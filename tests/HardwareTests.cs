@@ -92,7 +92,7 @@ namespace ramtest_gui.Tests
                     Form1 form = Ui.NewMainWindow();
                     Ui.RetrieveSystemInfo(form);
                     string[] lines = { "Kingston KF432C16BB/16 16 GB 3200 MT/s (DIMM_A1)", "Samsung M378A1K43 12 GB 2666 MT/s (DIMM_B1)" };
-                    Assert.Equal(lines, form.ramModulesTextBox);
+                    Assert.Equal(lines, form.ramModules);
                     Assert.Equal(lines, form.ramTextBox.Text.Trim().Split('\n'));
                     Assert.Equal("RAM: " + string.Join(", ", lines), form.ramModulesString);
                 }

@@ -111,16 +111,16 @@ namespace ramtest_gui.Tests
 
                 Assert.True(Type(form.maxerrorsTextBox, '0'));
                 foreach (char key in "12345")
-                    Type(form.cyclesTextBox, key);
-                Assert.False(Type(form.cyclesTextBox, '6'));
-                form.memoryBlockTextBox.Text = "12345678";
-                Assert.Equal("123456", form.memoryBlockTextBox.Text);
+                    Type(form.maxTimeTextBox, key);
+                Assert.False(Type(form.maxTimeTextBox, '6'));
+                form.memoryTextBox.Text = "12345678";
+                Assert.Equal("123456", form.memoryTextBox.Text);
 
-                form.memoryBlockTextBox.Text = "8000";
+                form.memoryTextBox.Text = "8000";
                 form.threadsTextBox.Text = "6";
-                Assert.Equal("1334 MB", form.allMemoryOutput.Text);
+                Assert.Equal("1334 MB", form.blockOutput.Text);
                 form.threadsTextBox.Text = "";
-                Assert.Equal("", form.allMemoryOutput.Text);
+                Assert.Equal("", form.blockOutput.Text);
             });
         }
 
@@ -136,11 +136,11 @@ namespace ramtest_gui.Tests
                 ulong after = MemoryHelper.GetFreeMemory().Value;
 
                 Assert.Equal(Environment.ProcessorCount.ToString(), form.threadsTextBox.Text);
-                int memory = int.Parse(form.memoryBlockTextBox.Text);
+                int memory = int.Parse(form.memoryTextBox.Text);
                 Assert.InRange(memory, (int)(Math.Min(before, after) * 0.9), (int)Math.Max(before, after));
                 Assert.Equal("0", form.maxerrorsTextBox.Text);
-                Assert.Equal("0", form.cyclesTextBox.Text);
-                Assert.EndsWith(" MB", form.allMemoryOutput.Text);
+                Assert.Equal("0", form.maxTimeTextBox.Text);
+                Assert.EndsWith(" MB", form.blockOutput.Text);
             });
         }
 

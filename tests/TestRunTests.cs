@@ -23,7 +23,7 @@ namespace ramtest_gui.Tests
             Ui.WriteConfig("small.cfg", SmallConfig);
             Form1 form = Ui.ShowMainWindow();
             form.threadsTextBox.Text = threads;
-            form.memoryBlockTextBox.Text = memory;
+            form.memoryTextBox.Text = memory;
             return form;
         }
 

@@ -155,7 +155,7 @@ namespace ramtest_gui
         private void ShowRunParameters()
         {
             string threads = owner.threadsTextBox.Text.Trim();
-            string memory = owner.memoryBlockTextBox.Text.Trim();
+            string memory = owner.memoryTextBox.Text.Trim();
             threadsOutput.Text = "Threads: " + (threads.Length > 0 ? threads : "-");
             memoryOutput.Text = "Memory: " + (memory.Length > 0 ? memory : "-") + " MB";
         }
@@ -168,7 +168,7 @@ namespace ramtest_gui
         {
             ShowRunParameters();
             if (!int.TryParse(owner.threadsTextBox.Text, out int threads) || threads <= 0 ||
-                !int.TryParse(owner.memoryBlockTextBox.Text, out int memoryMB) || memoryMB <= 0)
+                !int.TryParse(owner.memoryTextBox.Text, out int memoryMB) || memoryMB <= 0)
             {
                 statusLabel.Text = "Enter Threads and Memory in the main window first.";
                 return;

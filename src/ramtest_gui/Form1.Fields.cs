@@ -21,15 +21,15 @@ namespace ramtest_gui
         internal Panel statusPanel;
 
         internal Label threadsLabel;
-        internal Label memoryBlockLabel;
+        internal Label memoryLabel;
         internal Label mbLabel;
         internal Label maxerrorsLabel;
-        internal Label cyclesLabel;
-        internal Label minLabel;
+        internal Label maxTimeLabel;
+        internal Label minutesLabel;
         internal Label freeMemoryLabel;
         internal Label freeMemoryOutput;
-        internal Label allMemoryLabel;
-        internal Label allMemoryOutput;
+        internal Label blockLabel;
+        internal Label blockOutput;
         internal Label errorsLabel;
         internal Label errorsOutput;
         internal Label elapsedLabel;
@@ -45,9 +45,9 @@ namespace ramtest_gui
         internal Label label_update;
 
         internal CustomTextBox threadsTextBox;
-        internal CustomTextBox memoryBlockTextBox;
+        internal CustomTextBox memoryTextBox;
         internal CustomTextBox maxerrorsTextBox;
-        internal CustomTextBox cyclesTextBox;
+        internal CustomTextBox maxTimeTextBox;
         internal CustomProgressBar currentCycleProgressBar;
         internal CheckBox subthreadsCheckBox;
 
@@ -115,12 +115,12 @@ namespace ramtest_gui
         internal int SoundErrorChoiseNum;
 
         // The limits of a test run. Max errors 0 means no limit: the engine gets 999999 and the
-        // window stops at 999, while originalMaxErrorsAllowed keeps the 0. maxCycles is the
+        // window stops at 999, while originalMaxErrorsAllowed keeps the 0. maxTimeMinutes is the
         // Max Time in minutes, 0 for no limit.
         internal int maxErrorsAllowedInternal = 999;
         internal int MaxErrorsAllowedPipe = 999999;
         internal int originalMaxErrorsAllowed;
-        internal int maxCycles;
+        internal int maxTimeMinutes;
 
         [DllImport("user32.dll")]
         private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);

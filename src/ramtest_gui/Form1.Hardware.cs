@@ -22,7 +22,7 @@ namespace ramtest_gui
         /// <summary>
         /// One line per memory module, shown in the RAM box.
         /// </summary>
-        internal List<string> ramModulesTextBox = new List<string>();
+        internal List<string> ramModules = new List<string>();
         /// <summary>
         /// "RAM: " and the module lines, the memory part of the hardware hash.
         /// </summary>
@@ -88,11 +88,11 @@ namespace ramtest_gui
         /// </summary>
         private void GetMemoryInfo()
         {
-            ramModulesTextBox = OpenedComputer.SMBios.MemoryDevices
+            ramModules = OpenedComputer.SMBios.MemoryDevices
                 .Select(m => CleanString(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2:0.##} GB {3} MT/s ({4})",
                     CleanString(m.ManufacturerName), CleanString(m.PartNumber), m.Size / 1024.0, m.Speed, CleanString(m.DeviceLocator))))
                 .ToList();
-            ramModulesString = "RAM: " + string.Join(", ", ramModulesTextBox);
+            ramModulesString = "RAM: " + string.Join(", ", ramModules);
         }
 
         private void GetStorageDevices()

@@ -3,7 +3,7 @@
  * RichTextBox paired with a hand-drawn scroll thumb: the thumb's position is recomputed from the
  * visible line range whenever the box scrolls, gets a wheel event or changes its text, and
  * dragging the thumb moves the caret line when the mouse is released. CalculateMemory turns the
- * thread and memory-block inputs into an even per-thread megabyte figure, while the KeyPress and
+ * thread and memory inputs into an even per-thread megabyte figure, while the KeyPress and
  * TextChanged helpers keep those inputs numeric and short. A nested class encrypts and decrypts
  * strings and text files with AES-CBC under a static key and IV, storing the ciphertext as Base64.
  */
@@ -407,13 +407,13 @@ namespace ramtest_gui
             outTextBox = textBox;
         }
         /// <summary>
-        /// Recomputes the per-thread memory figure; memoryBlockTextBox_TextChanged does the same.
+        /// Recomputes the per-thread memory figure; memoryTextBox_TextChanged does the same.
         /// </summary>
         private void threadsTextBox_TextChanged(object sender, EventArgs e)
         {
             CalculateMemory();
         }
-        private void memoryBlockTextBox_TextChanged(object sender, EventArgs e)
+        private void memoryTextBox_TextChanged(object sender, EventArgs e)
         {
             CalculateMemory();
         }
@@ -530,31 +530,31 @@ namespace ramtest_gui
         }
 
         /// <summary>
-        /// Divides the memory block by the thread count and rounds to the nearest even number. For
+        /// Divides the memory by the thread count and rounds to the nearest even number. For
         /// example, 8000 / 6 = 1333.33, halved to 666.67, rounded to 667 and doubled to 1334 MB.
         /// Math.Round uses banker's rounding, so a half of 2.5 becomes 2 and the result is 4.
         /// </summary>
         private void CalculateMemory()
         {
             int threads;
-            int memoryBlock;
+            int memory;
 
-            if (int.TryParse(threadsTextBox.Text, out threads) && threads != 0 && int.TryParse(memoryBlockTextBox.Text, out memoryBlock))
+            if (int.TryParse(threadsTextBox.Text, out threads) && threads != 0 && int.TryParse(memoryTextBox.Text, out memory))
             {
-                int result = (int)(Math.Round((memoryBlock / (double)threads) / 2) * 2);
+                int result = (int)(Math.Round((memory / (double)threads) / 2) * 2);
 
                 // int.TryParse accepts a leading minus sign, so negative inputs can make the
                 // result negative; it is clamped to 0.
                 if (result < 0)
                     result = 0;
 
-                allMemoryOutput.Text = result.ToString() + " MB";
+                blockOutput.Text = result.ToString() + " MB";
             }
             else
             {
                 // Clears the output when either box holds text that is not an integer, including
                 // when it is empty, or when the thread count is zero.
-                allMemoryOutput.Text = "";
+                blockOutput.Text = "";
             }
         }
 

@@ -116,7 +116,7 @@ namespace ramtest_gui
                 ["Sockets"] = SocketsCount,
                 ["Motherboard"] = motherboardManufacturer + " " + motherboardModel,
                 ["BIOS"] = biosVersion,
-                ["RAM"] = new JArray(ramModulesTextBox),
+                ["RAM"] = new JArray(ramModules),
                 ["GPU"] = new JArray(gpus),
                 ["Storage"] = new JArray(storageDevices),
                 ["OS"] = osInfo

@@ -75,7 +75,7 @@ namespace ramtest_gui
         private void startTestButton_Click(object sender, EventArgs e)
         {
             if (!int.TryParse(threadsTextBox.Text, out int threads) || threads <= 0 ||
-                !int.TryParse(memoryBlockTextBox.Text, out int memory) || memory <= 0)
+                !int.TryParse(memoryTextBox.Text, out int memory) || memory <= 0)
             {
                 statusTextBox.AppendText("Enter Threads and Memory above 0 to start the test." + Environment.NewLine);
                 return;
@@ -90,9 +90,9 @@ namespace ramtest_gui
             // boxes into the limit fields.
             if (string.IsNullOrWhiteSpace(maxerrorsTextBox.Text))
                 maxerrorsTextBox.Text = "0";
-            if (string.IsNullOrWhiteSpace(cyclesTextBox.Text))
-                cyclesTextBox.Text = "0";
-            if (cyclesTextBox.Enabled)
+            if (string.IsNullOrWhiteSpace(maxTimeTextBox.Text))
+                maxTimeTextBox.Text = "0";
+            if (maxTimeTextBox.Enabled)
                 editButton_Click(editButton, EventArgs.Empty);
 
             testErrors = 0;
@@ -133,9 +133,9 @@ namespace ramtest_gui
             startTestButton.Enabled = !running;
             autoButton.Enabled = !running;
             threadsTextBox.Enabled = !running;
-            memoryBlockTextBox.Enabled = !running;
+            memoryTextBox.Enabled = !running;
             maxerrorsTextBox.Enabled = !running;
-            cyclesTextBox.Enabled = !running;
+            maxTimeTextBox.Enabled = !running;
             stopTestButton.Enabled = running;
         }
 
@@ -198,7 +198,7 @@ namespace ramtest_gui
         }
 
         /// <summary>
-        /// Shows the elapsed time, stops the test once Max Time (maxCycles minutes) has passed, and
+        /// Shows the elapsed time, stops the test once Max Time (maxTimeMinutes minutes) has passed, and
         /// ends the run once the engine has exited or a stop was asked for.
         /// </summary>
         private void CheckProcessStatus()
@@ -208,7 +208,7 @@ namespace ramtest_gui
 
             TimeSpan elapsed = testStopwatch.Elapsed;
             elapsedOutput.Text = elapsed.ToString(@"hh\:mm\:ss");
-            if (maxCycles > 0 && elapsed.TotalMinutes >= maxCycles)
+            if (maxTimeMinutes > 0 && elapsed.TotalMinutes >= maxTimeMinutes)
             {
                 stopReason = stopReason ?? "max time reached";
             }

@@ -63,50 +63,50 @@ namespace ramtest_gui
             panel.Controls.Add(threadsTextBox);
 
 
-            cyclesLabel = new Label();
-            cyclesLabel.Text = "Max Time";
-            cyclesLabel.Location = new Point(13, 92);
-            cyclesLabel.Size = new Size(83, 18);
-            cyclesLabel.ForeColor = Color.White;
-            cyclesLabel.Font = new Font("Calibri", 12F, FontStyle.Bold);
+            maxTimeLabel = new Label();
+            maxTimeLabel.Text = "Max Time";
+            maxTimeLabel.Location = new Point(13, 92);
+            maxTimeLabel.Size = new Size(83, 18);
+            maxTimeLabel.ForeColor = Color.White;
+            maxTimeLabel.Font = new Font("Calibri", 12F, FontStyle.Bold);
 
-            panel.Controls.Add(cyclesLabel);
+            panel.Controls.Add(maxTimeLabel);
 
 
-            cyclesTextBox = new CustomTextBox();
-            cyclesTextBox.Location = new Point(100, 98);
-            cyclesTextBox.Size = new Size(60, 40);
-            cyclesTextBox.BorderColor = Color.FromArgb(80, 70, 120);
-            cyclesTextBox.BorderSize = 3;
-            cyclesTextBox.BackgroundColor = Color.FromArgb(30, 30, 40);
+            maxTimeTextBox = new CustomTextBox();
+            maxTimeTextBox.Location = new Point(100, 98);
+            maxTimeTextBox.Size = new Size(60, 40);
+            maxTimeTextBox.BorderColor = Color.FromArgb(80, 70, 120);
+            maxTimeTextBox.BorderSize = 3;
+            maxTimeTextBox.BackgroundColor = Color.FromArgb(30, 30, 40);
             // Max time is in minutes and allows five digits, against three for threads and errors
             // and six for memory.
-            const int maxCyclesDigits = 5; // Maximum allowed digits.
-            const int minCyclesValue = 0;
+            const int maxTimeDigits = 5; // Maximum allowed digits.
+            const int minTimeValue = 0;
 
-            cyclesTextBox.KeyPress += (sender, e) =>
-                OnlyNumbersAndLimit_KeyPress(sender, e, maxCyclesDigits, minCyclesValue);
+            maxTimeTextBox.KeyPress += (sender, e) =>
+                OnlyNumbersAndLimit_KeyPress(sender, e, maxTimeDigits, minTimeValue);
 
-            cyclesTextBox.TextChanged += (sender, e) =>
-                TextBox_TextChanged(sender, e, maxCyclesDigits);
+            maxTimeTextBox.TextChanged += (sender, e) =>
+                TextBox_TextChanged(sender, e, maxTimeDigits);
 
-            cyclesTextBox.Font = new Font("Arial", 11, FontStyle.Bold);
-            cyclesTextBox.ForeColor = Color.White;
-            cyclesTextBox.TextAlign = HorizontalAlignment.Center;
-            cyclesTextBox.Enabled = true;
-            panel.Controls.Add(cyclesTextBox);
+            maxTimeTextBox.Font = new Font("Arial", 11, FontStyle.Bold);
+            maxTimeTextBox.ForeColor = Color.White;
+            maxTimeTextBox.TextAlign = HorizontalAlignment.Center;
+            maxTimeTextBox.Enabled = true;
+            panel.Controls.Add(maxTimeTextBox);
 
-            // This label sits under the box label: cyclesLabel spans y 92 to 110, so the two
-            // overlap by 2 px. Controls added earlier sit higher in the z-order, so cyclesLabel
+            // This label sits under the box label: maxTimeLabel spans y 92 to 110, so the two
+            // overlap by 2 px. Controls added earlier sit higher in the z-order, so maxTimeLabel
             // draws on top there.
-            minLabel = new Label();
-            minLabel.Text = "minutes";
-            minLabel.Location = new Point(23, 108);
-            minLabel.Size = new Size(70, 17);
-            minLabel.ForeColor = Color.White;
-            minLabel.Font = new Font("Calibri", 10F, FontStyle.Regular);
+            minutesLabel = new Label();
+            minutesLabel.Text = "minutes";
+            minutesLabel.Location = new Point(23, 108);
+            minutesLabel.Size = new Size(70, 17);
+            minutesLabel.ForeColor = Color.White;
+            minutesLabel.Font = new Font("Calibri", 10F, FontStyle.Regular);
 
-            panel.Controls.Add(minLabel);
+            panel.Controls.Add(minutesLabel);
 
 
             maxerrorsLabel = new Label();
@@ -188,42 +188,42 @@ namespace ramtest_gui
             // Start updating memory information
             memoryUpdateTimer.Start();
 
-            memoryBlockLabel = new Label();
-            memoryBlockLabel.Text = "Memory";
-            memoryBlockLabel.Location = new Point(17, 32);
-            memoryBlockLabel.Size = new Size(70, 20);
-            memoryBlockLabel.ForeColor = Color.White;
-            memoryBlockLabel.Font = new Font("Calibri", 12F, FontStyle.Bold);
+            memoryLabel = new Label();
+            memoryLabel.Text = "Memory";
+            memoryLabel.Location = new Point(17, 32);
+            memoryLabel.Size = new Size(70, 20);
+            memoryLabel.ForeColor = Color.White;
+            memoryLabel.Font = new Font("Calibri", 12F, FontStyle.Bold);
 
-            panel.Controls.Add(memoryBlockLabel);
+            panel.Controls.Add(memoryLabel);
 
-            // Create the custom TextBox for memory block size input.
-            memoryBlockTextBox = new CustomTextBox();
-            memoryBlockTextBox.Location = new Point(100, 38);
-            memoryBlockTextBox.Size = new Size(60, 30);
-            memoryBlockTextBox.BorderColor = Color.FromArgb(80, 70, 120);
-            memoryBlockTextBox.BorderSize = 3;
-            memoryBlockTextBox.BackgroundColor = Color.FromArgb(30, 30, 40);
+            // Create the custom TextBox for the memory size input.
+            memoryTextBox = new CustomTextBox();
+            memoryTextBox.Location = new Point(100, 38);
+            memoryTextBox.Size = new Size(60, 30);
+            memoryTextBox.BorderColor = Color.FromArgb(80, 70, 120);
+            memoryTextBox.BorderSize = 3;
+            memoryTextBox.BackgroundColor = Color.FromArgb(30, 30, 40);
             // Six digits because this box holds the memory amount in MB, the widest value of the
             // four boxes.
             const int maxMemoryDigits = 6;
             const int minMemoryValue = 1;
 
-            memoryBlockTextBox.KeyPress += (sender, e) =>
+            memoryTextBox.KeyPress += (sender, e) =>
                 OnlyNumbersAndLimit_KeyPress(sender, e, maxMemoryDigits, minMemoryValue);
 
-            memoryBlockTextBox.TextChanged += (sender, e) =>
+            memoryTextBox.TextChanged += (sender, e) =>
                 TextBox_TextChanged(sender, e, maxMemoryDigits);
-            memoryBlockTextBox.Font = new Font("Arial", 11, FontStyle.Bold);
-            memoryBlockTextBox.ForeColor = Color.White;
-            memoryBlockTextBox.TextAlign = HorizontalAlignment.Center;
-            memoryBlockTextBox.Enabled = true;
-            panel.Controls.Add(memoryBlockTextBox);
+            memoryTextBox.Font = new Font("Arial", 11, FontStyle.Bold);
+            memoryTextBox.ForeColor = Color.White;
+            memoryTextBox.TextAlign = HorizontalAlignment.Center;
+            memoryTextBox.Enabled = true;
+            panel.Controls.Add(memoryTextBox);
 
             // Create the "MB" label.
             mbLabel = new Label();
             mbLabel.Text = "MB";
-            // Overlaps memoryBlockLabel (y 32 to 52) by 2 px at its top. memoryBlockLabel was
+            // Overlaps memoryLabel (y 32 to 52) by 2 px at its top. memoryLabel was
             // added first, so it stays on top.
             mbLabel.Location = new Point(38, 50);
             mbLabel.Size = new Size(30, 20);
@@ -353,22 +353,22 @@ namespace ramtest_gui
             panel.Controls.Add(stopTestButton);
 
 
-            allMemoryLabel = new Label();
-            allMemoryLabel.Text = "Block:";
-            allMemoryLabel.Location = new Point(180, 65);
-            allMemoryLabel.Size = new Size(50, 20);
-            allMemoryLabel.ForeColor = Color.White;
-            allMemoryLabel.Font = new Font("Calibri", 10F, FontStyle.Regular);
+            blockLabel = new Label();
+            blockLabel.Text = "Block:";
+            blockLabel.Location = new Point(180, 65);
+            blockLabel.Size = new Size(50, 20);
+            blockLabel.ForeColor = Color.White;
+            blockLabel.Font = new Font("Calibri", 10F, FontStyle.Regular);
 
-            panel.Controls.Add(allMemoryLabel);
+            panel.Controls.Add(blockLabel);
 
-            allMemoryOutput = new Label();
-            allMemoryOutput.Location = new Point(230, 65);
-            allMemoryOutput.Size = new Size(100, 20);
-            allMemoryOutput.ForeColor = Color.White;
-            allMemoryOutput.Font = new Font("Calibri", 10F, FontStyle.Regular);
-            allMemoryOutput.Text = "";
-            panel.Controls.Add(allMemoryOutput);
+            blockOutput = new Label();
+            blockOutput.Location = new Point(230, 65);
+            blockOutput.Size = new Size(100, 20);
+            blockOutput.ForeColor = Color.White;
+            blockOutput.Font = new Font("Calibri", 10F, FontStyle.Regular);
+            blockOutput.Text = "";
+            panel.Controls.Add(blockOutput);
 
 
             autoButton = new Button();
@@ -394,7 +394,7 @@ namespace ramtest_gui
             // before CalculateMemory, since .NET events invoke handlers in the order they were
             // added. An Auto click writes both boxes and so triggers CalculateMemory twice.
             threadsTextBox.TextChanged += (s, e) => CalculateMemory();
-            memoryBlockTextBox.TextChanged += (s, e) => CalculateMemory();
+            memoryTextBox.TextChanged += (s, e) => CalculateMemory();
         }
 
         /// <summary>
@@ -403,13 +403,13 @@ namespace ramtest_gui
         /// </summary>
         private void editButton_Click(object sender, EventArgs e)
         {
-            if (cyclesTextBox.Enabled)
+            if (maxTimeTextBox.Enabled)
             {
-                // If the box is empty or not a number, maxCycles keeps its previous value, and the
+                // If the box is empty or not a number, maxTimeMinutes keeps its previous value, and the
                 // box is still locked below.
-                if (int.TryParse(cyclesTextBox.Text, out int newMaxCycles))
+                if (int.TryParse(maxTimeTextBox.Text, out int newMaxTime))
                 {
-                    maxCycles = newMaxCycles;
+                    maxTimeMinutes = newMaxTime;
                 }
                 if (int.TryParse(maxerrorsTextBox.Text, out int newMaxErrors))
                 {
@@ -429,7 +429,7 @@ namespace ramtest_gui
                 }
                 // Both boxes lock whether or not parsing succeeded, so an invalid entry is dropped
                 // silently.
-                cyclesTextBox.Enabled = false;
+                maxTimeTextBox.Enabled = false;
                 maxerrorsTextBox.Enabled = false;
 
                 editButton.Text = "✏️";
@@ -439,7 +439,7 @@ namespace ramtest_gui
             {
                 // The boxes are unlocked and the button shows ✔️, which marks the next click as
                 // the one that commits.
-                cyclesTextBox.Enabled = true;
+                maxTimeTextBox.Enabled = true;
                 maxerrorsTextBox.Enabled = true;
                 editButton.Text = "✔️";
             }
@@ -483,15 +483,15 @@ namespace ramtest_gui
             }
 
             // Setting Text fires both boxes' TextChanged handlers, which include CalculateMemory.
-            memoryBlockTextBox.Text = usableMemory.ToString();
+            memoryTextBox.Text = usableMemory.ToString();
             threadsTextBox.Text = totalThreads.ToString();
 
             // Empty limit boxes get "0", so a later int.TryParse on them yields 0 instead of
             // failing.
             if (string.IsNullOrWhiteSpace(maxerrorsTextBox.Text))
                 maxerrorsTextBox.Text = "0";
-            if (string.IsNullOrWhiteSpace(cyclesTextBox.Text))
-                cyclesTextBox.Text = "0";
+            if (string.IsNullOrWhiteSpace(maxTimeTextBox.Text))
+                maxTimeTextBox.Text = "0";
         }
 
         /// <summary>

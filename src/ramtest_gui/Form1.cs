@@ -53,7 +53,7 @@ namespace ramtest_gui
                 motherboardTextBox.AppendText(Environment.NewLine);
 
                 ramTextBox.Clear();
-                ramTextBox.AppendText(string.Join(Environment.NewLine, ramModulesTextBox));
+                ramTextBox.AppendText(string.Join(Environment.NewLine, ramModules));
                 ramTextBox.AppendText(Environment.NewLine);
 
                 string concatenatedStr = string.Join(Environment.NewLine, gpus);
@@ -203,10 +203,10 @@ namespace ramtest_gui
                         // Compares the stored HwHash with the fresh hwHash. On a mismatch the file
                         // is rewritten with the stored settings, so they carry over to the new
                         // hardware hash.
-                        dynamic onlineJson = JsonConvert.DeserializeObject(jsonString);
-                        string onlineJsonstr = onlineJson.HwHash;
+                        dynamic storedJson = JsonConvert.DeserializeObject(jsonString);
+                        string storedHwHash = storedJson.HwHash;
 
-                        if (onlineJsonstr != hwHash)
+                        if (storedHwHash != hwHash)
                         {
                             json_has_saved = true;
                             FileEncryptor.EncryptStringToFile(GenerateJson(settingsTmp), licenseFilePath);
