@@ -195,7 +195,7 @@ namespace ramtest_gui
 
             int firstVisibleLine = rtb.GetLineFromCharIndex(rtb.GetCharIndexFromPosition(new Point(0, 0)));
             int totalLines = rtb.Text.Length > 0 ? rtb.GetLineFromCharIndex(rtb.Text.Length - 1) : 0;
-            int visibleLines = rtb.Height / (int)rtb.Font.Height;
+            int visibleLines = rtb.Height / rtb.Font.Height;
 
             // When everything fits, both panels are hidden. This early return also guarantees that
             // the divisor below is positive.
@@ -327,7 +327,7 @@ namespace ramtest_gui
                 ratio = Math.Min(1.0f, Math.Max(0, ratio));
 
                 int totalLines = richTextBox.Text.Length > 0 ? richTextBox.GetLineFromCharIndex(richTextBox.Text.Length - 1) : 0;
-                int visibleLines = richTextBox.Height / (int)richTextBox.Font.Height;
+                int visibleLines = richTextBox.Height / richTextBox.Font.Height;
                 // For example, with 19 as the last line index, 6 visible lines and ratio 0.5, this
                 // gives round(0.5 * 14) = 7.
                 int scrollToLine = (int)Math.Round(ratio * (totalLines - visibleLines + 1));
