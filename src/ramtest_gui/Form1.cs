@@ -97,10 +97,10 @@ namespace ramtest_gui
 
                 string licenseFilePath = Path.Combine(baseDirectory, "license.bin");
                 bool json_has_saved = false;
-                // hash_is_dup stays true only when the file decrypts to non-empty JSON with all
+                // storedJsonValid stays true only when the file decrypts to non-empty JSON with all
                 // six fields and IsValidHwInfo accepts HW. Every other path clears it, which
                 // forces a rewrite.
-                bool hash_is_dup = true;
+                bool storedJsonValid = true;
                 string jsonString;
                 // settingsTmp is what gets written back. It stays defaultSettings unless SETTINGS
                 // is read from the file.
@@ -115,13 +115,13 @@ namespace ramtest_gui
                 catch (Exception)
                 {
                     jsonString = null;
-                    hash_is_dup = false;
+                    storedJsonValid = false;
                 }
 
                 if (string.IsNullOrEmpty(jsonString))
                 {
                     // 文件中没有识别出任何内容
-                    hash_is_dup = false;
+                    storedJsonValid = false;
                     // Only this branch loads the defaults. The missing-field and invalid-HW
                     // branches below call LoadSettings not at all.
                     json_has_saved = true;
@@ -139,7 +139,7 @@ namespace ramtest_gui
                         if (jsonObject.SoftID == null || jsonObject.HwHash == null || jsonObject.License == null || jsonObject.Version == null || jsonObject.HW == null || jsonObject.SETTINGS == null)
                         {
                             // 缺少必要字段，需要重新生成并保存
-                            hash_is_dup = false;
+                            storedJsonValid = false;
                             json_has_saved = true;
                         }
                         else
@@ -148,7 +148,7 @@ namespace ramtest_gui
                             string hwInfo = jsonObject.HW.ToString();
                             if (!IsValidHwInfo(hwInfo))
                             {
-                                hash_is_dup = false;
+                                storedJsonValid = false;
                                 json_has_saved = true;
                             }
                             else
@@ -172,15 +172,15 @@ namespace ramtest_gui
                     }
                     catch (JsonReaderException)
                     {
-                        hash_is_dup = false;
+                        storedJsonValid = false;
                     }
                     catch(Exception)
                     {
-                        hash_is_dup = false;
+                        storedJsonValid = false;
                     }
                 }
 
-                if (!hash_is_dup)
+                if (!storedJsonValid)
                 {
                     // 修改json存储文件
                     try
