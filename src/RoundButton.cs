@@ -47,7 +47,7 @@ public class RoundButton : Button
     }
 
     // Property for default background color
-    public Color DefaultBackColor
+    public new Color DefaultBackColor
     {
         get { return defaultBackColor; }
         set

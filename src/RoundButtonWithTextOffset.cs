@@ -19,7 +19,7 @@ public class RoundButtonWithTextOffset : RoundButton
     private bool isHovered = false;
 
     // Property for border radius
-    public int BorderRadius
+    public new int BorderRadius
     {
         get { return borderRadius; }
         set
@@ -56,7 +56,7 @@ public class RoundButtonWithTextOffset : RoundButton
     /// Defaults to light grey and is separate from RoundButton's HoverBackColor; setting it does
     /// not repaint until the next mouse event assigns BackColor.
     /// </summary>
-    public Color HoverBackColor { get; set; } = Color.LightGray; // Hover color property
+    public new Color HoverBackColor { get; set; } = Color.LightGray; // Hover color property
 
     public RoundButtonWithTextOffset()
     {
