@@ -7,6 +7,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Xunit;
 
@@ -32,7 +33,9 @@ namespace ramtest_gui.Tests
         {
             Ui.Run(() =>
             {
-                Form1 form = ReadyWindow("2", "64");
+                // Memory 1 makes the engine write its lines faster than the window could show each alone.
+                Form1 form = ReadyWindow("2", "1");
+                int before = form.statusTextBox.TextLength;
                 form.startTestButton.PerformClick();
                 Assert.False(form.startTestButton.Enabled);
                 Assert.False(form.autoButton.Enabled);
@@ -49,7 +52,13 @@ namespace ramtest_gui.Tests
 
                 var result = Ui.OnModal(box => box.Close());
                 form.stopTestButton.PerformClick();
-                Assert.Contains("Test finished: 0 errors (stopped by user)", form.statusTextBox.Text);
+                Ui.Pump(300);
+                string[] shown = form.statusTextBox.Text.Substring(before).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal("Test finished: 0 errors (stopped by user)", shown.Last());
+                // Every status line the engine wrote, in order; the log may hold one more, written as the engine was ended.
+                string[] logged = File.ReadAllLines(Path.Combine(Ui.BaseDirectory, "logs", "log.txt")).Where(line => !Regex.IsMatch(line, "^(CYCLE|PROGRESS|ERRORS|BANDWIDTH) ")).ToArray();
+                Assert.Equal(logged.Take(shown.Length - 1), shown.Take(shown.Length - 1));
+                Assert.InRange(logged.Length - (shown.Length - 1), 0, 1);
                 Assert.Contains("Test finished: 0 errors", result.Single());
                 Assert.True(form.startTestButton.Enabled);
                 Assert.True(form.threadsTextBox.Enabled);

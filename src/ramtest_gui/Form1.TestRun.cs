@@ -1,13 +1,16 @@
 /*
  * Runs a memory test: Start checks the inputs and the config, commits the limits, locks the inputs
- * and starts the engine (ramtest_cli.exe); the engine's output lines update the window; a
- * one-second timer runs CheckProcessStatus, which shows the elapsed time, applies the time limit
- * and ends the run once the engine has exited or a stop was asked for.
+ * and starts the engine (ramtest_cli.exe); the engine's output lines are kept as they come; a
+ * one-second timer runs CheckProcessStatus, which shows the lines kept since its last run and the
+ * elapsed time, applies the error and time limits and ends the run once the engine has exited or a
+ * stop was asked for.
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 
 namespace ramtest_gui
@@ -29,6 +32,10 @@ namespace ramtest_gui
         /// Why the run is being ended; null while nothing has asked it to stop.
         /// </summary>
         private string stopReason;
+        /// <summary>
+        /// The engine's lines read on the output thread and not shown yet; CheckProcessStatus shows them.
+        /// </summary>
+        private readonly List<string> engineLines = new List<string>();
 
         /// <summary>
         /// Starts ramtest_cli.exe from the program folder with the given thread count and memory,
@@ -148,64 +155,89 @@ namespace ramtest_gui
             {
                 testErrors = errors;
             }
-            try
+            lock (engineLines)
             {
-                BeginInvoke(new Action(() => ShowEngineLine(line)));
-            }
-            catch (InvalidOperationException)
-            {
-                // The window is gone.
+                engineLines.Add(line);
             }
         }
 
         /// <summary>
-        /// Shows one engine line: CYCLE, PROGRESS, ERRORS and BANDWIDTH go to their outputs, any
-        /// other line to the status box.
+        /// Shows the engine lines read since the last call: the latest CYCLE, PROGRESS, ERRORS and
+        /// BANDWIDTH go to their outputs, the other lines to the status box in one append.
         /// </summary>
-        private void ShowEngineLine(string line)
+        private void ShowEngineLines()
         {
-            string[] parts = line.Split(new[] { ' ' }, 2);
-            string value = parts.Length == 2 ? parts[1].Trim() : "";
-            switch (parts[0])
+            string[] lines;
+            lock (engineLines)
             {
-                case "CYCLE":
-                    currentCycleOutput.Text = value;
-                    break;
-                case "PROGRESS" when int.TryParse(value, out int progress):
-                    currentCycleProgressBar.Visible = true;
-                    currentCycleProgressBar.UpdateProgress(Math.Max(0, Math.Min(100, progress)), progress + "%");
-                    break;
-                case "ERRORS" when int.TryParse(value, out int errors):
-                    errorsOutput.Text = errors.ToString();
-                    if (errors > shownErrors && ErrorSoundEnabled)
-                    {
-                        errorSound?.Play();
-                    }
-                    shownErrors = errors;
-                    if (errors >= maxErrorsAllowedInternal && testProcess != null)
-                    {
-                        stopReason = stopReason ?? "max errors reached";
-                        CheckProcessStatus();
-                    }
-                    break;
-                case "BANDWIDTH" when double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double bandwidth):
-                    bandwidthOutput.Text = bandwidth.ToString("F1", CultureInfo.InvariantCulture) + " MB/s";
-                    break;
-                default:
-                    statusTextBox.AppendText(line + Environment.NewLine);
-                    break;
+                lines = engineLines.ToArray();
+                engineLines.Clear();
             }
+            string cycle = null;
+            int? progress = null, errors = null;
+            double? bandwidth = null;
+            StringBuilder status = new StringBuilder();
+            foreach (string line in lines)
+            {
+                string[] parts = line.Split(new[] { ' ' }, 2);
+                string value = parts.Length == 2 ? parts[1].Trim() : "";
+                switch (parts[0])
+                {
+                    case "CYCLE":
+                        cycle = value;
+                        break;
+                    case "PROGRESS" when int.TryParse(value, out int percent):
+                        progress = percent;
+                        break;
+                    case "ERRORS" when int.TryParse(value, out int count):
+                        errors = count;
+                        break;
+                    case "BANDWIDTH" when double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double megabytesPerSecond):
+                        bandwidth = megabytesPerSecond;
+                        break;
+                    default:
+                        status.Append(line + Environment.NewLine);
+                        break;
+                }
+            }
+
+            if (status.Length > 0)
+                statusTextBox.AppendText(status.ToString());
+            if (cycle != null)
+                currentCycleOutput.Text = cycle;
+            if (progress is int shownProgress)
+            {
+                currentCycleProgressBar.Visible = true;
+                currentCycleProgressBar.UpdateProgress(Math.Max(0, Math.Min(100, shownProgress)), shownProgress + "%");
+            }
+            if (errors is int shownCount)
+            {
+                errorsOutput.Text = shownCount.ToString();
+                if (shownCount > shownErrors && ErrorSoundEnabled)
+                {
+                    errorSound?.Play();
+                }
+                shownErrors = shownCount;
+                if (shownCount >= maxErrorsAllowedInternal)
+                {
+                    stopReason = stopReason ?? "max errors reached";
+                }
+            }
+            if (bandwidth is double shownBandwidth)
+                bandwidthOutput.Text = shownBandwidth.ToString("F1", CultureInfo.InvariantCulture) + " MB/s";
         }
 
         /// <summary>
-        /// Shows the elapsed time, stops the test once Max Time (maxTimeMinutes minutes) has passed, and
-        /// ends the run once the engine has exited or a stop was asked for.
+        /// Shows the engine lines kept since the last call and the elapsed time, stops the test once
+        /// Max Errors is reached or Max Time (maxTimeMinutes minutes) has passed, and ends the run once
+        /// the engine has exited or a stop was asked for; its last lines are shown before the result.
         /// </summary>
         private void CheckProcessStatus()
         {
             if (testProcess == null)
                 return;
 
+            ShowEngineLines();
             TimeSpan elapsed = testStopwatch.Elapsed;
             elapsedOutput.Text = elapsed.ToString(@"hh\:mm\:ss");
             if (maxTimeMinutes > 0 && elapsed.TotalMinutes >= maxTimeMinutes)
@@ -222,6 +254,7 @@ namespace ramtest_gui
             KillEngine(process);
             // Waits for the rest of the output, so the error count below is the final one.
             process.WaitForExit();
+            ShowEngineLines();
             SetTestRunning(false);
 
             string result = $"Test finished: {testErrors} errors ({stopReason ?? "engine exited"})";
