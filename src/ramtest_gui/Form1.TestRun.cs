@@ -162,8 +162,8 @@ namespace ramtest_gui
         }
 
         /// <summary>
-        /// Shows the engine lines read since the last call: the latest CYCLE, PROGRESS, ERRORS and
-        /// BANDWIDTH go to their outputs, the other lines to the status box in one append.
+        /// Shows the engine lines read since the last call: of CYCLE, PROGRESS, ERRORS and BANDWIDTH
+        /// only the latest, and the other lines in one append to the status box.
         /// </summary>
         private void ShowEngineLines()
         {
@@ -173,58 +173,60 @@ namespace ramtest_gui
                 lines = engineLines.ToArray();
                 engineLines.Clear();
             }
-            string cycle = null;
-            int? progress = null, errors = null;
-            double? bandwidth = null;
+            Dictionary<string, string> latest = new Dictionary<string, string>();
             StringBuilder status = new StringBuilder();
             foreach (string line in lines)
             {
-                string[] parts = line.Split(new[] { ' ' }, 2);
-                string value = parts.Length == 2 ? parts[1].Trim() : "";
-                switch (parts[0])
-                {
-                    case "CYCLE":
-                        cycle = value;
-                        break;
-                    case "PROGRESS" when int.TryParse(value, out int percent):
-                        progress = percent;
-                        break;
-                    case "ERRORS" when int.TryParse(value, out int count):
-                        errors = count;
-                        break;
-                    case "BANDWIDTH" when double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double megabytesPerSecond):
-                        bandwidth = megabytesPerSecond;
-                        break;
-                    default:
-                        status.Append(line + Environment.NewLine);
-                        break;
-                }
+                string kind = line.Split(' ')[0];
+                if (kind == "CYCLE" || kind == "PROGRESS" || kind == "ERRORS" || kind == "BANDWIDTH")
+                    latest[kind] = line;
+                else
+                    status.Append(line + Environment.NewLine);
             }
-
             if (status.Length > 0)
                 statusTextBox.AppendText(status.ToString());
-            if (cycle != null)
-                currentCycleOutput.Text = cycle;
-            if (progress is int shownProgress)
+            foreach (string line in latest.Values)
             {
-                currentCycleProgressBar.Visible = true;
-                currentCycleProgressBar.UpdateProgress(Math.Max(0, Math.Min(100, shownProgress)), shownProgress + "%");
+                ShowEngineLine(line);
             }
-            if (errors is int shownCount)
+        }
+
+        /// <summary>
+        /// Shows one engine line: CYCLE, PROGRESS, ERRORS and BANDWIDTH go to their outputs, any
+        /// other line to the status box.
+        /// </summary>
+        private void ShowEngineLine(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string value = parts.Length == 2 ? parts[1].Trim() : "";
+            switch (parts[0])
             {
-                errorsOutput.Text = shownCount.ToString();
-                if (shownCount > shownErrors && ErrorSoundEnabled)
-                {
-                    errorSound?.Play();
-                }
-                shownErrors = shownCount;
-                if (shownCount >= maxErrorsAllowedInternal)
-                {
-                    stopReason = stopReason ?? "max errors reached";
-                }
+                case "CYCLE":
+                    currentCycleOutput.Text = value;
+                    break;
+                case "PROGRESS" when int.TryParse(value, out int progress):
+                    currentCycleProgressBar.Visible = true;
+                    currentCycleProgressBar.UpdateProgress(Math.Max(0, Math.Min(100, progress)), progress + "%");
+                    break;
+                case "ERRORS" when int.TryParse(value, out int errors):
+                    errorsOutput.Text = errors.ToString();
+                    if (errors > shownErrors && ErrorSoundEnabled)
+                    {
+                        errorSound?.Play();
+                    }
+                    shownErrors = errors;
+                    if (errors >= maxErrorsAllowedInternal)
+                    {
+                        stopReason = stopReason ?? "max errors reached";
+                    }
+                    break;
+                case "BANDWIDTH" when double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double bandwidth):
+                    bandwidthOutput.Text = bandwidth.ToString("F1", CultureInfo.InvariantCulture) + " MB/s";
+                    break;
+                default:
+                    statusTextBox.AppendText(line + Environment.NewLine);
+                    break;
             }
-            if (bandwidth is double shownBandwidth)
-                bandwidthOutput.Text = shownBandwidth.ToString("F1", CultureInfo.InvariantCulture) + " MB/s";
         }
 
         /// <summary>
